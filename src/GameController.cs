@@ -1,0 +1,2471 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameController : MonoBehaviour
+{
+    public static bool isGamePlay;
+
+    public static bool isRescue;
+
+    [Header("Unlocks")]
+
+    [SerializeField]
+    private GameObject[] unlockViewBalls;
+
+    [SerializeField]
+    private ParticleSystem[] unlockViewParticles;
+
+    [SerializeField]
+    private TextMesh unlockText;
+
+    [SerializeField]
+    private AudioClip unlockSound;
+
+    public int currentUnlockingIndex;
+
+    private int lastChallengeCount;
+
+    private int lastHighScore;
+
+    public bool shouldRelayerAfterEquip;
+
+    private bool isMove = true;
+
+    [SerializeField]
+    private string[] challengeOrderStrings;
+
+    private List<int> indicesToUnlock = new List<int>();
+
+    private bool lostPreviousRound = true;
+
+    private bool bgEnabled;
+
+    private float initialFingerHeight;
+
+    private bool oldTouchNull = true;
+
+    private int selectedLevel;
+
+    private int completionPercentage;
+
+    private bool completed;
+
+    private bool started;
+
+    private bool inputEnabled;
+
+    private bool roundActive;
+
+    private bool revivedOnce;
+
+    private bool shopActive;
+
+    public bool fingerDown;
+
+    public bool gameplayFrozen;
+
+    public bool tutorialActive;
+
+    public bool tutorialGotCorrectInput;
+
+    public bool tutorialAllowRotation;
+
+    public int tutorialStepIndex;
+
+    public bool tutorialMoving;
+
+    public Animation[] tutorialAnim;
+
+    public int tutorialPlatformsHit;
+
+    private float tutorialFloatTarget = 40f;
+
+    private float tutorialFloatDir = 1f;
+
+    private float tutorialFloatProgress;
+
+    private long platformCount;
+
+    private long dotCount;
+
+    private long dotHitCount;
+
+    private long shooterCount;
+
+    private long shooterHitCount;
+
+    private long movingCount;
+
+    private long lastType;
+
+    private long missedType;
+
+    private float roundStartTime;
+
+    private int platformsSpawnedThisLevel;
+
+    [Header("Explosion Particles")]
+    [SerializeField]
+    private ParticleSystem checkerParticle;
+
+    [Header("Platform Scale")]
+    [SerializeField]
+    private float minPlatformScale;
+
+    [SerializeField]
+    private int platformScaleDownCount;
+
+    private float currentPlatformScale;
+
+    private int platformScaleDownCounter;
+
+    [Header("Platform Speed")]
+    [SerializeField]
+    private float startPlatformSpeed;
+
+    [SerializeField]
+    private float minPlatformSpeed;
+
+    [SerializeField]
+    private float platformSpeedDelta;
+
+    [SerializeField]
+    private int platformSpeedCount;
+
+    public float currentPlatformSpeed;
+
+    private int platformSpeedCounter;
+
+    [Header("Platform Angle Range")]
+    [SerializeField]
+    private float maxAngleRange;
+
+    [SerializeField]
+    private int platformAngleRangeCount;
+
+    private float currentAngleRange;
+
+    private int platformAngleRangeCounter;
+
+    [Header("Shooter")]
+    [SerializeField]
+    private int shooterInterval;
+
+    private int shooterCounter;
+
+    private int currentShooterInterval;
+
+    [Header("Marketing")]
+    [SerializeField]
+    private Transform fingerTransform;
+
+    [SerializeField]
+    private SpriteRenderer backgroundSprite;
+
+    [SerializeField]
+    private InputField backgroundInput;
+
+    [Header("Procedural")]
+    private int starCounter;
+
+    private int spotCounter;
+
+    private int movingCounter;
+
+    private int platformProgressionIndex;
+
+    private int platformHeightIndex;
+
+    private int score;
+
+    [SerializeField]
+    private AudioSource clipPlayer;
+
+    [SerializeField]
+    private AudioClip popSound;
+
+    [SerializeField]
+    private AudioClip levelSound;
+
+    [SerializeField]
+    private float platformPitchStep;
+
+    [SerializeField]
+    private float rotationDampening;
+
+    [SerializeField]
+    private float revolutionsToScreenWidths;
+
+    [SerializeField]
+    private float maxRotationSpeedInDegrees;
+
+    [SerializeField]
+    private float rotationVelocityScalar;
+
+    private Vector2 oldTouchPosition;
+
+    private float rotationVelocity;
+
+    private float m_rotationValue;
+
+    private Vector3 deltaRotation;
+
+    private bool touchDown;
+
+    [Header("Controllers")]
+    [SerializeField]
+    private AppController appController;
+
+    [SerializeField]
+    private MenuController menuController;
+
+    [SerializeField]
+    private ChallengesController challengesController;
+
+    [SerializeField]
+    private ShopController shopController;
+
+    [SerializeField]
+    private Transform poleRotator;
+
+    [SerializeField]
+    private PlayerController player;
+
+    [SerializeField]
+    private CameraRig cameraRig;
+
+    [SerializeField]
+    private int platformColorCount;
+
+    private int platformColorIndex;
+
+    public int[] platformColorRemap;
+
+    [SerializeField]
+    private GameObject ballPrefab;
+
+    [SerializeField]
+    private GameObject[] _prefabs;
+
+    private Dictionary<string, GameObject> prefabs;
+
+    [SerializeField]
+    private float platformZSeparation;
+
+    [SerializeField]
+    private int initialPlatformCount;
+
+    [SerializeField]
+    private float firstPlatZPos;
+
+    private float lastPlatformAngle;
+
+    private List<PlatformController> spawnedPlatforms;
+
+    private List<PlatformController> platformsToRemove;
+
+    private PlatformController lastSpawnedPlatform;
+
+    [Header("Tubes")]
+    [SerializeField]
+    private GameObject tubePrefab;
+
+    [SerializeField]
+    private float tubeLength;
+
+    [SerializeField]
+    public float tubeSpeed;
+
+    [SerializeField]
+    private int tubeCount;
+
+    [SerializeField]
+    public AudioSource bgAudio;
+
+    [SerializeField]
+    public AudioClip gameSound;
+
+    [SerializeField]
+    public AudioClip menuSound;
+
+    [SerializeField]
+    public AudioClip endSound;
+
+    private List<GameObject> spawnedTubes;
+
+    private List<GameObject> tubesToRemove;
+
+    private GameObject lastSpawnedTube;
+
+    public void PlayTutorialAnim0()
+    {
+        tutorialAnim[1].gameObject.SetActive(false);
+        tutorialAnim[0].gameObject.SetActive(true);
+        tutorialAnim[0].Stop();
+        tutorialAnim[0].Play();
+    }
+
+    public void PlayTutorialAnim1()
+    {
+        tutorialAnim[0].gameObject.SetActive(false);
+        tutorialAnim[1].gameObject.SetActive(true);
+        tutorialAnim[1].Stop();
+        tutorialAnim[1].Play();
+    }
+
+    private void HideTutorialAnim()
+    {
+        tutorialAnim[0].gameObject.SetActive(false);
+        tutorialAnim[1].gameObject.SetActive(false);
+    }
+
+    public void _Restart(bool withLevel, string orderString, bool finishedLevel, bool interstitialDuringChallenge, bool cameFromLevel)
+    {
+        if (appController.LEVELING_ENABLED)
+        {
+            menuController.SetTotalDistance(-1);
+        }
+        appController.UpdateDayTimer();
+        platformCount = 0L;
+        dotCount = 0L;
+        dotHitCount = 0L;
+        shooterCount = 0L;
+        shooterHitCount = 0L;
+        movingCount = 0L;
+        lastType = 0L;
+        missedType = 0L;
+        completed = false;
+        if (!challengesController.GetChallengeActive())
+        {
+            challengesController.ResetTubeColor();
+        }
+        platformColorRemap = menuController.GetColorOrder(orderString);
+        // _Start builds the pools and lists the clearing below relies on, so it has to run before
+        // them. started keeps it to a single run.
+        if (!started)
+        {
+            _Start();
+        }
+        platformsSpawnedThisLevel = 0;
+        if (appController.LEVELING_ENABLED)
+        {
+            // In leveling mode the score carries across rounds that were won and resets only after
+            // a loss. Without leveling it always resets.
+            if (lostPreviousRound)
+            {
+                score = 0;
+            }
+        }
+        else
+        {
+            score = 0;
+        }
+        platformProgressionIndex = 0;
+        platformHeightIndex = 0;
+        menuController.UpdateStarText();
+        platformColorIndex = 0;
+        // Platforms and tubes go back to their pools before the lists are cleared. Clearing first
+        // would leave pooled objects active in the scene.
+        for (int i = 0; i < spawnedPlatforms.Count; i++)
+        {
+            spawnedPlatforms[i]._Recycle();
+        }
+        spawnedPlatforms.Clear();
+        platformsToRemove.Clear();
+		int count2 = spawnedTubes.Count;
+		for (int j = 0; j < count2; j++)
+		{
+			spawnedTubes[j].Recycle();
+		}
+        
+		spawnedTubes.Clear();
+		tubesToRemove.Clear();
+        lastSpawnedPlatform = null;
+        lastSpawnedTube = null;
+        // Scale and angle range restart from the level-dependent base values, and their step
+        // counters are reloaded to full.
+        currentPlatformScale = startPlatformScale;
+        platformScaleDownCounter = platformScaleDownCount;
+        currentAngleRange = startAngleRange;
+        platformAngleRangeCounter = platformAngleRangeCount;
+        // Random defaults are drawn before the per-level overrides below, so a level that sets
+        // movingCounter or shooterCounter replaces the random value outright.
+        movingCounter = 40 + Random.Range(0, 20);
+        shooterCounter = shooterInterval + Random.Range(0, 10);
+        // The switch keys are the challenge level plus one, so case 0 covers GetCurrentLevel()
+        // returning -1 (no challenge running), and case 5 tunes challenge level 4. Each case only
+        // overrides what it names. Everything else keeps the defaults set just above or values
+        // left over from an earlier restart. Case 0 rewrites shooterInterval and the speed fields
+        // for good, so later restarts inherit them.
+        int num = challengesController.GetCurrentLevel() + 1;
+        switch (num)
+        {
+            case 0:
+                shooterInterval = 20;
+                startPlatformSpeed = 0.25f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 5:
+                shooterCounter = 10;
+                break;
+            case 7:
+                movingCounter = 10;
+                break;
+            case 9:
+                shooterCounter = 10;
+                break;
+            case 10:
+                currentAngleRange = startAngleRange * 1.5f;
+                break;
+            case 11:
+                currentAngleRange = startAngleRange * 1.5f;
+                break;
+            case 13:
+                startPlatformSpeed = 0.2f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 14:
+                currentAngleRange = startAngleRange * 3f;
+                break;
+            case 15:
+                movingCounter = 10;
+                break;
+            case 16:
+                currentAngleRange = startAngleRange * 3f;
+                break;
+            case 18:
+                startPlatformSpeed = 0.5f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 19:
+                startPlatformSpeed = 0.18f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 20:
+                currentAngleRange = startAngleRange * 2f;
+                break;
+            case 21:
+                movingCounter = 5;
+                break;
+            case 23:
+                shooterCounter = 5;
+                break;
+            case 24:
+                currentAngleRange = startAngleRange * 2f;
+                startPlatformSpeed = 0.23f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 26:
+                movingCounter = 5;
+                break;
+            case 27:
+                currentAngleRange = startAngleRange * 3f;
+                startPlatformSpeed = 0.23f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 28:
+                movingCounter = 2;
+                break;
+            case 29:
+                movingCounter = 2;
+                break;
+            case 31:
+                shooterCounter = 15;
+                break;
+            case 32:
+                currentAngleRange = 0f;
+                shooterCounter = 5;
+                startPlatformSpeed = 0.18f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 33:
+                shooterCounter = 2;
+                break;
+            case 34:
+                currentAngleRange = startAngleRange * 2f;
+                startPlatformSpeed = 0.2f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 35:
+                movingCounter = 10;
+                shooterCounter = 10;
+                break;
+            case 36:
+                currentAngleRange = 0f;
+                movingCounter = 15;
+                break;
+            case 37:
+                currentAngleRange = 0f;
+                break;
+            case 38:
+                currentAngleRange = 0f;
+                startPlatformSpeed = 0.5f;
+                minPlatformSpeed = 0.18f;
+                movingCounter = 2;
+                break;
+            case 39:
+                currentAngleRange = startAngleRange * 4f;
+                break;
+            case 40:
+                movingCounter = 5;
+                shooterCounter = 10;
+                break;
+            case 41:
+                currentAngleRange = startAngleRange * 4f;
+                movingCounter = 10;
+                break;
+            case 42:
+                currentAngleRange = startAngleRange * 5f;
+                movingCounter = 5;
+                break;
+            case 43:
+                startPlatformSpeed = 0.2f;
+                minPlatformSpeed = 0.18f;
+                break;
+            case 44:
+                currentAngleRange = 0f;
+                movingCounter = 2;
+                break;
+            case 45:
+                currentAngleRange = startAngleRange * 3f;
+                break;
+            case 46:
+                shooterCounter = 15;
+                break;
+            case 47:
+                movingCounter = 10;
+                break;
+            case 48:
+                startPlatformSpeed = 0.5f;
+                minPlatformSpeed = 0.18f;
+                movingCounter = 2;
+                break;
+            case 49:
+                shooterCounter = 10;
+                currentAngleRange = startAngleRange * 3f;
+                break;
+            case 50:
+                currentAngleRange = 0f;
+                shooterCounter = 5;
+                startPlatformSpeed = 0.18f;
+                minPlatformSpeed = 0.18f;
+                break;
+        }
+        // Records the starting shooter countdown after the level overrides have been applied.
+        currentShooterInterval = shooterCounter;
+        starCounter = 20 + Random.Range(0, 15);
+        spotCounter = 5 + Random.Range(0, 10);
+        currentPlatformSpeed = startPlatformSpeed;
+        platformSpeedCounter = platformSpeedCount;
+        for (int k = 0; k < tubeCount; k++)
+        {
+            SpawnNextTube();
+        }
+        string platPrefabName = "p_reg";
+        SpawnPlatform(platPrefabName, firstPlatZPos);
+        for (int l = 1; l < initialPlatformCount; l++)
+        {
+            SpawnNextPlatform();
+        }
+        player._Restart();
+        player.SetJumpDuration(currentPlatformSpeed);
+        SetPoleRotation(0f);
+        deltaRotation = Vector3.zero;
+        bool value = false;
+        if (!withLevel)
+        {
+            value = CheckForUnlock(cameFromLevel);
+        }
+        roundActive = false;
+        revivedOnce = false;
+        if (!value && !cameFromLevel)
+        {
+            StartCoroutine(WaitThenEnableInput());
+        }
+    }
+
+    public void UnlockNowAtIndex(int ballIndex)
+    {
+        // The index is read into the coroutine before the RemoveAt, so removing it right away does
+        // not affect what is shown.
+        indicesToUnlock.Insert(0, ballIndex);
+        StartCoroutine(ShowUnlockBall(indicesToUnlock[0], true, false));
+        indicesToUnlock.RemoveAt(0);
+    }
+
+    /// <summary>
+    /// Score unlocks fire when a threshold lies between the last seen best and the current best, so
+    /// each is crossed once. Games-played unlocks fire while not yet completed. Only the first
+    /// queued unlock is shown per call; the rest wait in indicesToUnlock.
+    /// </summary>
+    public bool CheckForUnlock(bool cameFromLevel)
+    {
+        print("CheckForUnlock");
+        if (appController.bestScore > lastHighScore)
+        {
+            if (lastHighScore < 199 && appController.bestScore >= 199)
+            {
+                indicesToUnlock.Add(4);
+            }
+            if (lastHighScore < 499 && appController.bestScore >= 499)
+            {
+                indicesToUnlock.Add(5);
+            }
+            if (lastHighScore < 999 && appController.bestScore >= 999)
+            {
+                indicesToUnlock.Add(6);
+            }
+            if (lastHighScore < 3999 && appController.bestScore >= 3999)
+            {
+                indicesToUnlock.Add(7);
+            }
+        }
+        if (appController.lifetimeTotalGamesPlayed >= 2 && !appController.ballCompletions[0])
+        {
+            indicesToUnlock.Add(0);
+        }
+        if (appController.lifetimeTotalGamesPlayed >= 10 && !appController.ballCompletions[1])
+        {
+            indicesToUnlock.Add(1);
+        }
+        if (appController.lifetimeTotalGamesPlayed >= 40 && !appController.ballCompletions[2])
+        {
+            indicesToUnlock.Add(2);
+        }
+        if (appController.lifetimeTotalGamesPlayed >= 99 && !appController.ballCompletions[3])
+        {
+            indicesToUnlock.Add(3);
+        }
+        foreach (int item in indicesToUnlock)
+        {
+            Debug.LogError("this.indicesToUnlock:" + item);
+        }
+        bool result = indicesToUnlock.Count > 0;
+        if (result)
+        {
+            StartCoroutine(ShowUnlockBall(indicesToUnlock[0], false, cameFromLevel));
+            indicesToUnlock.RemoveAt(0);
+        }
+        // Baselines are updated every call, so the next check only looks at new progress.
+        lastChallengeCount = appController.leveledChallengeNumber;
+        lastHighScore = appController.bestScore;
+        return result;
+    }
+
+    private IEnumerator ShowUnlockBall(int index, bool instant, bool cameFromLevel)
+    {
+        // The ball is marked completed and saved before the animation, so later checks will not
+        // queue it again.
+        appController.ballCompletions[index] = true;
+        appController.SaveBallCompletions(index);
+        if (cameFromLevel)
+        {
+            shouldRelayerAfterEquip = true;
+        }
+        else
+        {
+            shouldRelayerAfterEquip = false;
+        }
+        shopController.UpdateAll();
+        currentUnlockingIndex = index;
+        poleRotator.gameObject.SetActive(false);
+        player.gameObject.SetActive(false);
+        menuController.ShowUnlockBall();
+        unlockText.transform.parent.gameObject.SetActive(true);
+        unlockText.gameObject.GetComponent<Animation>().Play("3d-text-pop");
+        // The text pops first, and the ball view follows 0.1 s later.
+        yield return new WaitForSeconds(0.1f);
+        for (int i = 0; i < unlockViewBalls.Length; i++)
+        {
+            bool active = i == index;
+            unlockViewBalls[i].SetActive(active);
+        }
+        unlockViewBalls[0].transform.parent.gameObject.GetComponent<Animation>().Play("view-ball-pop");
+        for (int j = 0; j < unlockViewParticles.Length; j++)
+        {
+            unlockViewParticles[j].Play();
+        }
+        PlaySound(clipPlayer, unlockSound);
+    }
+
+    public void HideUnlockBall()
+    {
+        shopController.SetInteractable(true);
+        shopController.SetOut(false);
+        challengesController.SetInteractable(true);
+        challengesController.SetOut(false);
+        for (int i = 0; i < unlockViewBalls.Length; i++)
+        {
+            unlockViewBalls[i].SetActive(false);
+        }
+        unlockText.transform.parent.gameObject.SetActive(false);
+        poleRotator.gameObject.SetActive(true);
+        player.gameObject.SetActive(true);
+    }
+
+    public void RestartWithLevel(int levelIndex, bool challengeRestart)
+    {
+        StartCoroutine(_RestartWithLevel(levelIndex, challengeRestart));
+    }
+
+    private IEnumerator _RestartWithLevel(int levelIndex, bool challengeRestart)
+    {
+        if (!challengeRestart)
+        {
+            menuController.StartFrostToLevel();
+            yield return new WaitForSeconds(0.3f);
+        }
+        StartCoroutine(challengesController.AfterStartButton(challengeRestart));
+        menuController.FrostToLevel();
+        // Three levels share each colour order. From level 45 up, index 15 is always used, so
+        // challengeOrderStrings needs at least 16 entries.
+        int num = levelIndex / 3;
+        if (num > 15)
+        {
+            num = 15;
+        }
+        string orderString = challengeOrderStrings[num];
+        _Restart(true, orderString, false, false, false);
+    }
+
+    public bool TryStartRound()
+    {
+        if (!roundActive && !challengesController.GetChallengeActive())
+        {
+            StartRound();
+            return true;
+        }
+        return false;
+    }
+
+    public void StartLevelRound()
+    {
+        StartRound();
+    }
+
+    public IEnumerator WaitThenEnableInput(float t = 0.5f)
+    {
+        StartCoroutine(menuController.WaitThenEnableStartButton(t));
+        yield return new WaitForSeconds(t);
+        SetInputEnabled(true);
+    }
+
+    public void HideForShop()
+    {
+        poleRotator.gameObject.SetActive(false);
+        player.Pause();
+        shopActive = true;
+        SetInputEnabled(false);
+    }
+
+    public void Show(int ballIndex)
+    {
+        if (ballIndex != -1)
+        {
+            player.SwitchBall(ballIndex);
+        }
+        player.Resume();
+        poleRotator.gameObject.SetActive(true);
+        shopActive = false;
+        SetInputEnabled(true);
+    }
+
+    public void GetMaterialValuesForBall(int ballIndex, ref float metallic, ref float smoothness)
+    {
+        player.GetMaterialValuesForBall(ballIndex, ref metallic, ref smoothness);
+    }
+
+    public void _Update()
+    {
+        if (inputEnabled)
+        {
+            CheckInput();
+        }
+        int count = spawnedPlatforms.Count;
+        for (int i = 0; i < count; i++)
+        {
+            if (spawnedPlatforms[i] != null)
+            {
+                spawnedPlatforms[i]._Update();
+            }
+        }
+        // Tubes scroll only during an active, unfrozen round. While the tutorial is on, they also
+        // wait for tutorialMoving.
+        bool flag = (tutorialActive && tutorialMoving) || !tutorialActive;
+        if ((roundActive && !gameplayFrozen) && flag)
+        {
+            if (!isGamePlay)
+            {
+                isGamePlay = true;
+                OnGamePlayStatusChanged();
+            }
+            int count2 = spawnedTubes.Count;
+            for (int j = 0; j < count2; j++)
+            {
+                // Guards against the list shrinking mid-loop.
+                if (j < spawnedTubes.Count && !(spawnedTubes[j] == null))
+                {
+                    Vector3 localPosition = spawnedTubes[j].transform.localPosition;
+                    localPosition.z -= tubeSpeed;
+                    spawnedTubes[j].transform.localPosition = localPosition;
+                    // Rotation is reset to identity every frame so the tubes stay level while
+                    // their parent, the pole, turns.
+                    spawnedTubes[j].transform.rotation = Quaternion.identity;
+                }
+            }
+            // Tubes are kept in z order. Those behind -30 are recycled, and the same number are
+            // appended at the far end, keeping the tube count fixed.
+            float num = -30f;
+            for (int k = 0; k < spawnedTubes.Count; k++)
+            {
+                if (spawnedTubes[k].transform.position.z >= num)
+                {
+                    break;
+                }
+                tubesToRemove.Add(spawnedTubes[k]);
+            }
+            int count3 = tubesToRemove.Count;
+            for (int l = 0; l < count3; l++)
+            {
+                tubesToRemove[l].Recycle();
+                spawnedTubes.Remove(tubesToRemove[l]);
+            }
+            tubesToRemove.Clear();
+            for (int m = 0; m < count3; m++)
+            {
+                SpawnNextTube();
+            }
+        }
+        else if (isGamePlay)
+        {
+            isGamePlay = false;
+            OnGamePlayStatusChanged();
+        }
+    }
+
+    public void OnFingerEnabled(bool value)
+    {
+        fingerTransform.gameObject.SetActive(value);
+    }
+
+    public void OnFingerHeight(float height)
+    {
+
+    }
+
+    public void OnGamePlayStatusChanged()
+    {
+    }
+
+    public void OnBackgroundEnabled(bool value)
+    {
+        backgroundSprite.gameObject.SetActive(value);
+        for (int i = 0; i < spawnedTubes.Count; i++)
+        {
+            // Tube meshes are hidden while the background image is on.
+            spawnedTubes[i].GetComponentInChildren<MeshRenderer>().enabled = !value;
+        }
+        bgEnabled = value;
+    }
+
+    public void LoadBackground()
+    {
+        string url = backgroundInput.text;
+        StartCoroutine(RetrieveBackground(url));
+    }
+
+    private IEnumerator RetrieveBackground(string url)
+    {
+        Texture2D tex = new Texture2D(2048, 2048, TextureFormat.RGBA32, false);
+        using (WWW www = new WWW(url))
+        {
+            yield return www;
+            www.LoadImageIntoTexture(tex);
+            backgroundSprite.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
+            // Scales the sprite to a fixed world height. A 2048 px tall texture gets a scale of
+            // about 8.2.
+            float num = 16800f / tex.height;
+            backgroundSprite.transform.localScale = new Vector3(num, num, 1f);
+            backgroundSprite.color = Color.white;
+        }
+    }
+
+    public void OnLevelSelected(GameObject btnLevel)
+    {
+        int result = 0;
+        // Button names are expected as "Level-N". If parsing fails the result stays 0, which is
+        // the tutorial level.
+        int.TryParse(btnLevel.name.Replace("Level-", string.Empty), out result);
+        appController.leveledChallengeNumber = result;
+        selectedLevel = result;
+        menuController.UpdateEndPointLevels();
+        appController.OnRestart();
+        Debug.Log("On Level Selected.." + result);
+    }
+
+    public void OnLevelSelectorStatusChanged(bool value)
+    {
+        GameObject.Find("Level-Selector").transform.Find("Scroll").gameObject.SetActive(value);
+    }
+
+    public bool GetInputEnabled()
+    {
+        return inputEnabled;
+    }
+
+    public void SetInputEnabled(bool value)
+    {
+        inputEnabled = value;
+    }
+
+    private IEnumerator WaitThenSaveLifetimeTotalGamesPlayed()
+    {
+        yield return new WaitForSeconds(3f);
+        appController.SaveLifetimeTotalGamesPlayed();
+    }
+
+    public IEnumerator WaitThenSaveChallengeCompletions()
+    {
+        yield return new WaitForSeconds(3f);
+        appController.SaveChallengeCompletions();
+    }
+
+    private IEnumerator WaitThenSaveBestScore()
+    {
+        yield return new WaitForSeconds(3f);
+        appController.SaveBestScore();
+    }
+
+    public IEnumerator FinishChallenge(int levelIndex)
+    {
+        if (appController.gdprOptIn)
+        {
+            GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "game", (appController.leveledChallengeNumber - 1).ToString());
+        }
+        platformCount = 0L;
+        dotCount = 0L;
+        dotHitCount = 0L;
+        shooterCount = 0L;
+        shooterHitCount = 0L;
+        movingCount = 0L;
+        lastType = 0L;
+        missedType = 0L;
+        SetInputEnabled(false);
+        oldTouchNull = true;
+        oldTouchPosition = Vector2.zero;
+        rotationVelocity = 0f;
+        roundActive = false;
+        appController.lifetimeTotalGamesPlayed++;
+        StartCoroutine(WaitThenSaveLifetimeTotalGamesPlayed());
+        if (appController.vibrationEnabled)
+        {
+            Native.HapticFeedback(HapticType.ESHapticTypeLight);
+        }
+        StartCoroutine(player.GetLastPlatform().SpinFinish());
+        checkerParticle.gameObject.transform.position = player.GetLastPlatform().gameObject.transform.position;
+        checkerParticle.Play();
+        StartCoroutine(player.FlipInPlace());
+        yield return new WaitForSeconds(0f);
+        PlaySound(clipPlayer, levelSound);
+        yield return new WaitForSeconds(0.4f);
+        player.Confetti();
+        yield return new WaitForSeconds(0.1f);
+        yield return new WaitForSeconds(0.45f);
+        menuController.ShowEmptyRevive();
+        menuController.ShowFinishChallenge(score);
+        yield return new WaitForSeconds(0.7f);
+    }
+
+    public void EndTutorial(bool restart)
+    {
+        // Only the tutorial level (number 0) can end the tutorial. Afterwards the number becomes
+        // 1.
+        if (appController.leveledChallengeNumber == 0)
+        {
+            StartCoroutine(_EndTutorial(restart));
+        }
+    }
+
+    private IEnumerator _EndTutorial(bool restart)
+    {
+        if (restart)
+        {
+            // On restart, the current tutorial move is allowed to finish before the bounce stops.
+            while (tutorialMoving)
+            {
+                yield return null;
+            }
+            player.StopBounce();
+        }
+        tutorialActive = false;
+        appController.leveledChallengeNumber = 1;
+        menuController.OnEndTutorial();
+        HideTutorialAnim();
+        if (restart)
+        {
+            appController.OnRestart();
+        }
+        if (restart)
+        {
+            menuController.EndTutorialFrost();
+        }
+        yield return new WaitForSeconds(0.1f);
+        menuController.startButtonClickable = true;
+    }
+
+    public IEnumerator OnPlayerDeath()
+    {
+        if (appController.gdprOptIn)
+        {
+            GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, "game", appController.leveledChallengeNumber.ToString());
+        }
+        // Tutorial deaths are not counted in session or death totals.
+        if (appController.leveledChallengeNumber != 0)
+        {
+            appController.gamesPlayedThisSession++;
+            appController.totalDeathCount++;
+        }
+        // Ends the tutorial only when on the tutorial level, without restarting.
+        EndTutorial(false);
+        cameraRig.Shake();
+        if (appController.vibrationEnabled)
+        {
+            Native.HapticFeedback(HapticType.ESHapticTypeLight);
+        }
+        SetInputEnabled(false);
+        oldTouchNull = true;
+        oldTouchPosition = Vector2.zero;
+        rotationVelocity = 0f;
+        roundActive = false;
+        OnEndTouch();
+        // UpdateBest counts a game played on every call, whether or not a new best is set.
+        bool hasNewBest = UpdateBest();
+        lostPreviousRound = true;
+        yield return new WaitForSeconds(0.3f);
+        // A revive is offered only if none has been used this round, a rewarded ad is available,
+        // and either a challenge is active or more than the threshold number of platforms were
+        // landed.
+        bool flag = !challengesController.GetChallengeActive() && !(platformCount > appController.revivePlatfromThreshHold);
+        if (revivedOnce || flag || !AdController.Instance.isRewardedAvailable() || revivedOnce)
+        {
+            yield return new WaitForSeconds(0.1f);
+            menuController.ImmediateEndRound();
+        }
+        else
+        {
+            menuController.ShowRevive(hasNewBest, revivedOnce);
+        }
+    }
+
+    public void OnStar(int count)
+    {
+        appController.coinCount += count;
+        menuController.UpdateStarText();
+    }
+
+    public void OnShooter()
+    {
+        shooterHitCount++;
+    }
+
+    public void OnSpot(bool hadSpot, bool wasMoving, bool hadShooter)
+    {
+        dotHitCount++;
+        // Growth is capped at height step 8, matching the clamp in IncrementProgressionIndex. The
+        // tallest scale is 0.15 + 8·0.05 = 0.55.
+        if (platformHeightIndex < 8)
+        {
+            StartCoroutine(GrowAllPlatforms());
+        }
+        if (appController.vibrationEnabled)
+        {
+            Native.HapticFeedback(HapticType.ESHapticTypeRigid);
+        }
+    }
+
+    private IEnumerator GrowAllPlatforms()
+    {
+        float growAnimOriginScale = 0.15f;
+        float growAnimDeltaScale = 0.05f;
+        // Example at step 2: the platform grows 0.25 → 0.36 (0.30 with the 1.2 overshoot) over 0.2
+        // s, then settles to 0.30 over 0.1 s.
+        float startScale = growAnimOriginScale + platformHeightIndex * growAnimDeltaScale;
+        float stopScale = growAnimOriginScale + (platformHeightIndex + 1) * growAnimDeltaScale;
+        float overshoot = 1.2f;
+        float overshootStep1Dur = 0.2f;
+        float time2 = 0f;
+        while (time2 < overshootStep1Dur)
+        {
+            time2 += Time.deltaTime;
+            float t = Tools.Juice(time2 / overshootStep1Dur, Tools.Flavor.COS);
+            float vScale = Mathf.Lerp(startScale, stopScale * overshoot, t);
+            int count5 = spawnedPlatforms.Count;
+            for (int j = 0; j < count5; j++)
+            {
+                spawnedPlatforms[j].SetVerticalScale(vScale);
+            }
+            yield return new WaitForEndOfFrame();
+        }
+        float overshootStep2Dur = 0.1f;
+        time2 = 0f;
+        while (time2 < overshootStep2Dur)
+        {
+            time2 += Time.deltaTime;
+            float t2 = Tools.Juice(time2 / overshootStep2Dur, Tools.Flavor.SIN);
+            float vScale2 = Mathf.Lerp(stopScale * overshoot, stopScale, t2);
+            int count6 = spawnedPlatforms.Count;
+            for (int k = 0; k < count6; k++)
+            {
+                spawnedPlatforms[k].SetVerticalScale(vScale2);
+            }
+            yield return new WaitForEndOfFrame();
+        }
+    }
+
+    private IEnumerator ShrinkAllPlatforms()
+    {
+        float growAnimOriginScale = 0.15f;
+        float growAnimDeltaScale = 0.05f;
+        float startScale = growAnimOriginScale + platformHeightIndex * growAnimDeltaScale;
+        float stopScale = growAnimOriginScale;
+        // The height index is cleared before the shrink animation. Spawns during the shrink
+        // therefore already use the base height.
+        platformHeightIndex = 0;
+        float overshootStep1Dur = 0.3f;
+        float time2 = 0f;
+        while (time2 < overshootStep1Dur)
+        {
+            time2 += Time.deltaTime;
+            float t = Tools.Juice(time2 / overshootStep1Dur, Tools.Flavor.SMOOTH);
+            float vScale = Mathf.Lerp(startScale, stopScale, t);
+            int count4 = spawnedPlatforms.Count;
+            for (int j = 0; j < count4; j++)
+            {
+                spawnedPlatforms[j].SetVerticalScale(vScale);
+            }
+            yield return new WaitForEndOfFrame();
+        }
+        // Sets the exact end scale, since the last timed frame may stop short of t = 1.
+        int count5 = spawnedPlatforms.Count;
+        for (int i = 0; i < count5; i++)
+        {
+            spawnedPlatforms[i].SetVerticalScale(stopScale);
+        }
+    }
+
+    /// <summary>
+    /// Type codes: 0 plain, 1 spot, 2 shooter. Moving platforms add 3. Spot wins over shooter.
+    /// </summary>
+    private long GetPlatformType(bool hadSpot, bool wasMoving, bool hadShooter)
+    {
+        long result;
+        if (!wasMoving)
+        {
+            result = 0L;
+            if (hadSpot)
+            {
+                result = 1L;
+            }
+            else if (hadShooter)
+            {
+                result = 2L;
+            }
+        }
+        else
+        {
+            result = 3L;
+            if (hadSpot)
+            {
+                result = 4L;
+            }
+            else if (hadShooter)
+            {
+                result = 5L;
+            }
+        }
+        return result;
+    }
+
+    private void CompletedPlatform(bool hadSpot, bool wasMoving, bool hadShooter)
+    {
+        platformCount++;
+        if (hadSpot)
+        {
+            dotCount++;
+        }
+        if (wasMoving)
+        {
+            movingCount++;
+        }
+        if (hadShooter)
+        {
+            shooterCount++;
+        }
+        lastType = GetPlatformType(hadSpot, wasMoving, hadShooter);
+        platformSpeedCounter--;
+        // Every platformSpeedCount landings the jump duration drops by platformSpeedDelta, never
+        // below minPlatformSpeed. Lower values mean faster bounces.
+        if (platformSpeedCounter == 0)
+        {
+            currentPlatformSpeed -= platformSpeedDelta;
+            if (currentPlatformSpeed < minPlatformSpeed)
+            {
+                currentPlatformSpeed = minPlatformSpeed;
+            }
+            player.SetJumpDuration(currentPlatformSpeed);
+            platformSpeedCounter = platformSpeedCount;
+        }
+        float timeFrame = currentPlatformSpeed;
+        menuController.SetProgressPerc((int)platformCount, timeFrame);
+    }
+
+    public void OnLandedOnPlatform(bool hadSpot, bool wasMoving, bool hadShooter)
+    {
+        if (appController.vibrationEnabled)
+        {
+            Native.HapticFeedback(HapticType.ESHapticTypeMedium);
+        }
+        if (appController.leveledChallengeNumber == 0)
+        {
+            tutorialPlatformsHit++;
+        }
+        CompletedPlatform(hadSpot, wasMoving, hadShooter);
+    }
+
+    public bool AddToScore(int delta)
+    {
+        if (tutorialActive)
+        {
+            return false;
+        }
+        score += delta;
+        bool flag = score > appController.bestScore;
+        int currentLevel = challengesController.GetCurrentLevel();
+        int num = -1;
+        int num2 = score;
+        bool flag2 = false;
+        bool flag3 = false;
+        // In leveling mode outside a challenge, the target is DefaultLCount and progress counts
+        // landed platforms rather than score.
+        if (appController.LEVELING_ENABLED && currentLevel == -1)
+        {
+            num = appController.DefaultLCount;
+            num2 = (int)platformCount;
+            flag3 = true;
+        }
+        switch (currentLevel)
+        {
+            case 0:
+                num = 10;
+                break;
+            case 1:
+                num = 5;
+                break;
+            case 2:
+                num = 50;
+                break;
+            case 3:
+                num = 10;
+                break;
+            case 4:
+                num = 2;
+                break;
+            case 5:
+                num = 15;
+                break;
+            case 6:
+                num = 18;
+                break;
+            case 7:
+                num = 100;
+                break;
+            case 8:
+                num = 4;
+                break;
+            case 9:
+                num = 40;
+                break;
+            case 10:
+                num = 15;
+                break;
+            case 11:
+                num = 150;
+                break;
+            case 12:
+                num = 60;
+                break;
+            case 13:
+                num = 100;
+                break;
+            case 14:
+                num = 15;
+                break;
+            case 15:
+                num = 15;
+                break;
+            case 16:
+                num = 200;
+                break;
+            case 17:
+                num = 20;
+                break;
+            case 18:
+                num = 50;
+                break;
+            case 19:
+                num = 20;
+                break;
+            case 20:
+                num = 45;
+                break;
+            case 21:
+                num = 50;
+                break;
+            case 22:
+                num = 8;
+                break;
+            case 23:
+                num = 60;
+                break;
+            case 24:
+                num = 25;
+                break;
+            case 25:
+                num = 30;
+                break;
+            case 26:
+                num = 50;
+                break;
+            case 27:
+                num = 7;
+                break;
+            case 28:
+                num = 30;
+                break;
+            case 29:
+                num = 300;
+                break;
+            case 30:
+                num = 4;
+                break;
+            case 31:
+                num = 20;
+                break;
+            case 32:
+                num = 100;
+                break;
+            case 33:
+                num = 40;
+                break;
+            case 34:
+                num = 4;
+                break;
+            case 35:
+                num = 20;
+                break;
+            case 36:
+                num = 10;
+                break;
+            case 37:
+                num = 25;
+                break;
+            case 38:
+                num = 50;
+                break;
+            case 39:
+                num = 4;
+                break;
+            case 40:
+                num = 50;
+                break;
+            case 41:
+                num = 50;
+                break;
+            case 42:
+                num = 100;
+                break;
+            case 43:
+                num = 51;
+                break;
+            case 44:
+                num = 300;
+                break;
+            case 45:
+                num = 6;
+                break;
+            case 46:
+                num = 400;
+                break;
+            case 47:
+                num = 10;
+                break;
+            case 48:
+                num = 8;
+                break;
+            case 49:
+                num = 500;
+                break;
+        }
+        // Picks what each challenge measures: landed platforms, score, dot hits, or shooter hits.
+        // Only the platform-counting groups set flag3. For those, reaching the target finishes the
+        // challenge on this same call.
+        switch (currentLevel)
+        {
+            case 0:
+            case 9:
+            case 12:
+            case 17:
+            case 18:
+            case 20:
+            case 23:
+            case 26:
+            case 33:
+            case 38:
+            case 40:
+            case 41:
+            case 43:
+                num2 = (int)platformCount;
+                flag3 = true;
+                break;
+            case 1:
+            case 10:
+            case 15:
+            case 19:
+            case 24:
+            case 25:
+            case 27:
+            case 28:
+            case 37:
+            case 47:
+                num2 = (int)platformCount;
+                flag3 = true;
+                break;
+            case 2:
+            case 7:
+            case 11:
+            case 13:
+            case 16:
+            case 21:
+            case 29:
+            case 32:
+            case 42:
+            case 44:
+            case 46:
+            case 49:
+                num2 = score;
+                break;
+            case 3:
+            case 5:
+            case 6:
+            case 14:
+            case 31:
+            case 35:
+            case 36:
+                num2 = (int)dotHitCount;
+                break;
+            case 4:
+            case 8:
+            case 22:
+            case 30:
+            case 34:
+            case 39:
+            case 45:
+            case 48:
+                num2 = (int)shooterHitCount;
+                flag2 = true;
+                break;
+        }
+        if (challengesController.GetChallengeActive())
+        {
+            completionPercentage = (int)((float)num2 / (float)num);
+        }
+        // -1 tells the menu not to show a shooter count. Only shooter-hit challenges (flag2) pass
+        // the real count.
+        int shooterCount = (!flag2) ? (-1) : ((int)shooterHitCount);
+        // Outside challenges the raw measure is shown. Inside a challenge the display is capped at
+        // the target, e.g. 12 of 10 shows as 10. Leveling mode always shows the plain score.
+        int scoreVar = (currentLevel == -1) ? num2 : Mathf.Min(num2, num);
+        if (appController.LEVELING_ENABLED)
+        {
+            scoreVar = score;
+        }
+        menuController.UpdateScore(scoreVar, flag, shooterCount);
+        // Without flag3, finishing depends on completed, which is only set further down once the
+        // measure has reached num. So the challenge finishes on the next AddToScore after the
+        // target is hit. For example, with a target of 10 dots, the call that sees the 10th dot
+        // sets completed, and the following call finishes.
+        bool flag4 = (!flag3) ? completed : (num2 >= num);
+        // num stays -1 when no target applies, so a free round with leveling off can never finish
+        // here.
+        if (num != -1 && flag4)
+        {
+            // Completion also bumps totalDeathCount and clears lostPreviousRound, so in leveling
+            // mode the next _Restart keeps the score.
+            challengesController.FinishChallenge();
+            appController.totalDeathCount++;
+            if (appController.LEVELING_ENABLED)
+            {
+                UpdateBest(true);
+            }
+            lostPreviousRound = false;
+            StartCoroutine(FinishChallenge(currentLevel));
+            challengesController.UpdatePanel();
+            return true;
+        }
+        if (num2 >= num)
+        {
+            completed = true;
+        }
+        return false;
+    }
+
+    public void OnDeathZoneDestroyPlatform(PlatformController pc)
+    {
+        pc._Recycle();
+        spawnedPlatforms.Remove(pc);
+    }
+
+    public void PanUp()
+    {
+        cameraRig.PanUp();
+    }
+
+    public void PanDown()
+    {
+        cameraRig.PanDown();
+    }
+
+    /// <summary>
+    /// Each platform in an unbroken run is worth one more point: 1, 2, 3 and so on until the index
+    /// is reset.
+    /// </summary>
+    public int GetScoreDelta()
+    {
+        return platformProgressionIndex + 1;
+    }
+
+    public void IncrementProgressionIndex()
+    {
+        platformProgressionIndex++;
+        platformHeightIndex++;
+        if (platformHeightIndex > 8)
+        {
+            platformHeightIndex = 8;
+        }
+    }
+
+    public void ResetProgressionIndex()
+    {
+        platformProgressionIndex = 0;
+        StartCoroutine(ShrinkAllPlatforms());
+    }
+
+    public void PlaySound(AudioSource source, AudioClip clip, int pitchIndex = 0, bool shouldVibrate = false)
+    {
+        if (pitchIndex > 0)
+        {
+            // Pitch rises with the index, e.g. index 3 with a step of 0.05 gives 1.15. Index 0
+            // resets the pitch to 1.
+            source.pitch = 1f + pitchIndex * platformPitchStep;
+        }
+        else
+        {
+            source.pitch = 1f;
+        }
+        if (appController.soundEnabled)
+        {
+            source.PlayOneShot(clip);
+        }
+    }
+
+    public void PlayBgSound(AudioClip clip)
+    {
+        bgAudio.clip = clip;
+        bgAudio.Play();
+    }
+
+    private float startPlatformScale
+    {
+        get
+        {
+            // Base platform scale by level: 2.6 up to level 10, 2.3 for levels 11 to 30, and 2.0
+            // from level 31.
+            if (appController.leveledChallengeNumber >= 31)
+            {
+                return 2f;
+            }
+            if (appController.leveledChallengeNumber >= 11 && appController.leveledChallengeNumber < 31)
+            {
+                return 2.3f;
+            }
+            return 2.6f;
+        }
+    }
+
+    private float platformScaleDelta
+    {
+        get
+        {
+            if (appController.leveledChallengeNumber >= 31)
+            {
+                return 0.05f;
+            }
+            if (appController.leveledChallengeNumber >= 11 && appController.leveledChallengeNumber < 31)
+            {
+                return 0.03f;
+            }
+            return 0.01f;
+        }
+    }
+
+    private float angleRangeDelta
+    {
+        get
+        {
+            // Angle step by level. Levels 2 to 10 lerp 5 to 7 by level/10, so level 5 gives 6.
+            // Levels 11 to 31 lerp 4 to 5, and levels 32 to 50 lerp 3 to 4. All other levels use
+            // 7.
+            if (appController.leveledChallengeNumber == 1)
+            {
+                return 5f;
+            }
+            if (appController.leveledChallengeNumber > 1 && appController.leveledChallengeNumber <= 10)
+            {
+                float from = 5f;
+                float to = 7f;
+                float t = (float)appController.leveledChallengeNumber / 10f;
+                return Mathf.Lerp(from, to, t);
+            }
+            if (appController.leveledChallengeNumber > 10 && appController.leveledChallengeNumber <= 31)
+            {
+                float from2 = 4f;
+                float to2 = 5f;
+                float f = appController.leveledChallengeNumber;
+                float f2 = 10f;
+                float f3 = 31f;
+                float f4 = f - f2;
+                float f5 = f3 - f2;
+                float t2 = f4 / f5;
+                return Mathf.Lerp(from2, to2, t2);
+            }
+            if (appController.leveledChallengeNumber > 31 && appController.leveledChallengeNumber <= 50)
+            {
+                float from3 = 3f;
+                float to3 = 4f;
+                float f6 = appController.leveledChallengeNumber;
+                float f7 = 31f;
+                float f8 = 50f;
+                float f9 = f6;
+                float f10 = f7;
+                float f11 = f8 - f7;
+                float f12 = (f9 - f10) / f11;
+                return Mathf.Lerp(from3, to3, f12);
+            }
+            return 7f;
+        }
+    }
+
+    private float startAngleRange
+    {
+        get
+        {
+            // Starting angle range. Levels 2 to 10 lerp 15 to 25, levels 11 to 31 lerp 25 to 30
+            // (level 20 gives about 27.4), and levels 32 to 50 lerp 20 to 23. Level 0 and levels
+            // above 50 give 23.
+            if (appController.leveledChallengeNumber == 1)
+            {
+                return 15f;
+            }
+            if (appController.leveledChallengeNumber > 1 && appController.leveledChallengeNumber <= 10)
+            {
+                float from = 15f;
+                float to = 25f;
+                float t = (float)appController.leveledChallengeNumber / 10f;
+                return Mathf.Lerp(from, to, t);
+            }
+            if (appController.leveledChallengeNumber > 10 && appController.leveledChallengeNumber <= 31)
+            {
+                float from2 = 25f;
+                float to2 = 30f;
+                float f = appController.leveledChallengeNumber;
+                float f2 = 10f;
+                float f3 = 31f;
+                float f4 = f - f2;
+                float f5 = f3 - f2;
+                float t2 = f4 / f5;
+                return Mathf.Lerp(from2, to2, t2);
+            }
+            if (appController.leveledChallengeNumber > 31 && appController.leveledChallengeNumber <= 50)
+            {
+                float from3 = 20f;
+                float to3 = 23f;
+                float f6 = appController.leveledChallengeNumber - 31;
+                float f7 = 19f;
+                float t3 = f6 / f7;
+                return Mathf.Lerp(from3, to3, t3);
+            }
+            return 23f;
+        }
+    }
+
+    private void _Start()
+    {
+        checkerParticle.Play();
+        lastChallengeCount = appController.leveledChallengeNumber;
+        lastHighScore = appController.bestScore;
+        prefabs = new Dictionary<string, GameObject>();
+        int num = _prefabs.Length;
+        for (int i = 0; i < num; i++)
+        {
+            prefabs.Add(_prefabs[i].name, _prefabs[i]);
+        }
+        foreach (KeyValuePair<string, GameObject> prefab in prefabs)
+        {
+            // Pools of 10 per platform prefab and 20 shooter balls are created once at start.
+            prefab.Value.CreatePool(10);
+        }
+        ballPrefab.CreatePool(20);
+        spawnedPlatforms = new List<PlatformController>();
+        platformsToRemove = new List<PlatformController>();
+        spawnedTubes = new List<GameObject>();
+        tubesToRemove = new List<GameObject>();
+        started = true;
+    }
+
+    private void StartRound()
+    {
+        if (tutorialActive)
+        {
+            tutorialMoving = true;
+        }
+        menuController.StartGame();
+        menuController.UpdateScore(score, false, -1);
+        roundActive = true;
+        player.StopBounce();
+        player.StartBounce(true);
+        if (!challengesController.GetChallengeActive())
+        {
+            appController.firstRound = false;
+        }
+        if (appController.gdprOptIn)
+        {
+            if (appController.leveledChallengeNumber > 0)
+            {
+                GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Start, "game", appController.leveledChallengeNumber.ToString());
+
+            }
+        }
+        completionPercentage = 0;
+    }
+
+    private void CheckInput()
+    {
+        fingerDown = Input.touchCount > 0;
+
+        if (!isMove)
+        {
+            oldTouchPosition = Vector2.zero;
+            oldTouchNull = true;
+            OnRubber();
+            return;
+        }
+
+        if (oldTouchNull)
+        {
+            oldTouchPosition = new Vector2(-Input.mousePosition.x, Input.mousePosition.y);
+            oldTouchNull = false;
+            OnBeginDrag(new Vector2(-Input.mousePosition.x, Input.mousePosition.y));
+        }
+        else
+        {
+            Vector2 b = new Vector2(-Input.mousePosition.x, Input.mousePosition.y);
+            // Both x values are already negated, and dividing by -width turns the movement into a
+            // fraction of screen width. Dragging 108 px right on a 1080 px screen gives 0.1.
+            float deltaX = (b.x - oldTouchPosition.x) / (float)(-Screen.width);
+            if (roundActive)
+            {
+                OnDrag(deltaX);
+            }
+            oldTouchPosition = b;
+            oldTouchNull = false;
+        }
+    }
+
+    private void Update()
+    {
+        // Pressing kills any leftover coasting spin.
+        if (Input.GetMouseButtonDown(0))
+        {
+            rotationVelocity = 0f;
+
+            isMove = true;
+        }
+
+        if (Input.GetMouseButtonUp(0))
+        {
+            isMove = false;
+        }
+
+        if (Input.GetMouseButton(0))
+        {
+            isMove = true;
+        }
+    }
+
+    private void OnEndTouch()
+    {
+    }
+
+    private void OnBeginDrag(Vector2 fingerPos)
+    {
+        player.RestartBounce();
+    }
+
+    private void OnDrag(float deltaX)
+    {
+        deltaX *= (appController.controlsInverted ? 1f : (-1f));
+        // Screen fraction to degrees: with revolutionsToScreenWidths at 1, a 0.1 drag turns 36°.
+        // The sign flips unless controls are inverted.
+        float value = deltaX * (revolutionsToScreenWidths * 360f);
+        RotateBy(value);
+        // The last drag step is kept as velocity so the pole keeps spinning after release.
+        rotationVelocity = value;
+    }
+
+    private void OnRubber()
+    {
+        // After release the velocity decays geometrically each frame. A dampening below 1 is
+        // needed for it to settle.
+        rotationVelocity *= rotationDampening;
+        RotateBy(rotationVelocity);
+    }
+
+    private void SetPoleRotation(float rotationZ)
+    {
+        Vector3 eulerAngles = poleRotator.eulerAngles;
+        eulerAngles.z = rotationZ;
+        poleRotator.eulerAngles = eulerAngles;
+    }
+
+    public void TutPlayAnimToNextPlatform()
+    {
+        if (spawnedPlatforms.Contains(player.GetLastPlatform()) && spawnedPlatforms.Count > spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1)
+        {
+            // The hint animation is chosen by which side of centre the next platform is on.
+            if (spawnedPlatforms[spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1].gameObject.transform.position.x < 0f)
+            {
+                PlayTutorialAnim0();
+            }
+            else
+            {
+                PlayTutorialAnim1();
+            }
+        }
+        tutorialAllowRotation = true;
+    }
+
+    private void RotateBy(float deltaX)
+    {
+        // In the tutorial, rotation is blocked until two platforms have been hit and a step has
+        // allowed it.
+        if (tutorialActive)
+        {
+            if (!tutorialAllowRotation)
+            {
+                return;
+            }
+            if (tutorialPlatformsHit < 2)
+            {
+                return;
+            }
+        }
+        // Each step is clamped to ±maxRotationSpeedInDegrees so a fast flick cannot skip
+        // platforms.
+        if (deltaX > maxRotationSpeedInDegrees)
+        {
+            deltaX = maxRotationSpeedInDegrees;
+        }
+        else if (deltaX < 0f - maxRotationSpeedInDegrees)
+        {
+            deltaX = 0f - maxRotationSpeedInDegrees;
+        }
+    
+        deltaRotation.z = 0f - deltaX;
+        
+        poleRotator.Rotate(deltaRotation);
+        if (tutorialActive)
+        {
+            if (spawnedPlatforms.Contains(player.GetLastPlatform()) && spawnedPlatforms.Count > spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1)
+            {
+                // The tutorial step counts as done once the next platform is within 0.1 of centre
+                // in x. Rotation then locks again until the next step.
+                if (Mathf.Abs(spawnedPlatforms[spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1].gameObject.transform.position.x) < 0.1f)
+                {
+                    tutorialAllowRotation = false;
+                    tutorialGotCorrectInput = true;
+                }
+            }
+        }
+    }
+
+    private IEnumerator RotatePlatformTo(PlatformController pc, float stopAngle, int index)
+    {
+        float delay = 0.03f;
+        yield return new WaitForSeconds(index * delay);
+        float startAngle = pc.GetZRotation();
+        float dur = 0.5f;
+        float time = 0f;
+        while (time < dur)
+        {
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / dur, Tools.Flavor.SMOOTH);
+            float angle = Mathf.Lerp(startAngle, stopAngle, t);
+            pc.SetPosForAngle(angle);
+            yield return new WaitForEndOfFrame();
+        }
+        pc.SetPosForAngle(stopAngle);
+    }
+
+    public IEnumerator Revive()
+    {
+        Debug.Log("Reviving...");
+        revivedOnce = true;
+        SetPoleRotation(0f);
+        lastPlatformAngle = 270f;
+        // Platforms from the one the player last stood on are re-angled, each starting 0.03 s
+        // after the one before.
+        int firstPlatInd = spawnedPlatforms.IndexOf(player.GetLastPlatform());
+        Debug.Log("first ind " + firstPlatInd);
+        float startAngle = 0f;
+        float deltaAngle = 270f;
+        if (challengesController.GetChallengeActive())
+        {
+            // Challenges keep the layout but shift it so the first platform lands at 270. The
+            // target is raised by 360 before the turn.
+            deltaAngle = spawnedPlatforms[0].GetAngle() - 270f;
+        }
+        int count = spawnedPlatforms.Count;
+        for (int i = firstPlatInd; i < count; i++)
+        {
+            if (!challengesController.GetChallengeActive())
+            {
+                // Outside challenges the angle spread grows from 0 to the current range along the
+                // list, so the first revived platforms are nearly straight. The chain restarts
+                // from 270.
+                float curAngleRange = Mathf.Lerp(startAngle, currentAngleRange, (float)i / (float)count);
+                float num = (float)(-curAngleRange) * 0.5f + Random.value * curAngleRange;
+                float num2 = lastPlatformAngle + num;
+                lastPlatformAngle = num2;
+                PlatformController pc2 = spawnedPlatforms[i];
+                pc2.MakeStatic();
+                StartCoroutine(RotatePlatformTo(pc2, num2, i));
+            }
+            else
+            {
+                float num3 = spawnedPlatforms[i].GetAngle() - deltaAngle;
+                lastPlatformAngle = num3;
+                PlatformController pc3 = spawnedPlatforms[i];
+                StartCoroutine(RotatePlatformTo(pc3, num3 + 360f, i));
+            }
+        }
+        // platformCount rises by one here as well as on landings.
+        platformCount++;
+        yield return new WaitForSeconds(0.8f);
+        roundActive = true;
+        SetInputEnabled(true);
+        player.StartBounce(true);
+    }
+
+    private PlatformController SpawnPlatform(string prefabName, float zPos)
+    {
+        int currentLevel = challengesController.GetCurrentLevel();
+        // Platforms only start shrinking from level 15. Every platformScaleDownCount spawns they
+        // lose platformScaleDelta, never going below minPlatformScale.
+        if (appController.leveledChallengeNumber >= 15)
+        {
+            platformScaleDownCounter--;
+            if (platformScaleDownCounter == 0)
+            {
+                currentPlatformScale -= platformScaleDelta;
+                if (currentPlatformScale < minPlatformScale)
+                {
+                    currentPlatformScale = minPlatformScale;
+                }
+                platformScaleDownCounter = platformScaleDownCount;
+            }
+        }
+        platformAngleRangeCounter--;
+        // Every platformAngleRangeCount spawns the allowed turn between platforms widens by
+        // angleRangeDelta, capped at maxAngleRange.
+        if (platformAngleRangeCounter == 0)
+        {
+            currentAngleRange += angleRangeDelta;
+            if (currentAngleRange > maxAngleRange)
+            {
+                currentAngleRange = maxAngleRange;
+            }
+            platformAngleRangeCounter = platformAngleRangeCount;
+        }
+        bool flag = false;
+        shooterCounter--;
+        // When the countdown reaches zero this platform gets a shooter. The countdown then reloads
+        // with the interval plus up to 9, unless the level below fixes it.
+        if (shooterCounter <= 0)
+        {
+            flag = true;
+            shooterCounter = shooterInterval + Random.Range(0, 10);
+            if (currentLevel == 8)
+            {
+                shooterCounter = 10;
+            }
+            else if (currentLevel == 22)
+            {
+                shooterCounter = 5;
+            }
+            else if (currentLevel == 30)
+            {
+                shooterCounter = 15;
+            }
+            else if (currentLevel == 32)
+            {
+                shooterCounter = 2;
+            }
+            else if (currentLevel == 48)
+            {
+                shooterCounter = Random.Range(8, 20);
+            }
+            else if (currentLevel == 49)
+            {
+                shooterCounter = 3;
+            }
+
+            currentShooterInterval = shooterCounter;
+        }
+        starCounter--;
+        if (starCounter <= 0)
+        {
+            if (!flag)
+            {
+                starCounter = 1 + Random.Range(0, 20);
+            }
+        }
+        bool flag2 = false;
+        bool flag3 = false;
+        spotCounter--;
+        // A spot is never placed on a shooter platform. After a spot, 70% of the time the next one
+        // comes right after, otherwise within 1 to 15 platforms.
+        if (spotCounter <= 0 && !flag && !flag2)
+        {
+            flag3 = true;
+            if (Random.value < 0.7f)
+            {
+                spotCounter = 1 + Random.Range(0, 1);
+            }
+            else
+            {
+                spotCounter = 1 + Random.Range(0, 15);
+            }
+        }
+        // Levels 21 and 42 never get spots from the countdown. The forced-spot rule below can
+        // still add them, but it does not list these levels.
+        if (currentLevel == 21 || currentLevel == 42)
+        {
+            flag3 = false;
+        }
+       
+        
+		// On the platform-counting challenge levels, every platform after the first gets a spot,
+		// whatever the countdown says.
+		if (currentLevel == 1 || currentLevel == 10 || currentLevel == 15 || currentLevel == 19 || currentLevel == 24 || currentLevel == 25 || currentLevel == 27 || currentLevel == 28 || currentLevel == 37 || currentLevel == 47)
+		{
+			if (platformsSpawnedThisLevel > 0)
+			{
+				flag3 = true;
+			}
+		}        
+        
+        bool isMoving = false;
+        movingCounter--;
+        if (movingCounter <= 0)
+        {
+            isMoving = true;
+            movingCounter = 5 + Random.Range(0, 20);
+            if (currentLevel == 6)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 14)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 20)
+            {
+                movingCounter = 5;
+            }
+            else if (currentLevel == 27)
+            {
+                movingCounter = 2;
+            }
+            else if (currentLevel == 28)
+            {
+                movingCounter = 29;
+            }
+            else if (currentLevel == 34)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 35)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 40)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 41)
+            {
+                movingCounter = 5;
+            }
+            else if (currentLevel == 43)
+            {
+                movingCounter = 2;
+            }
+            else if (currentLevel == 45)
+            {
+                movingCounter = 15;
+            }
+            else if (currentLevel == 46)
+            {
+                movingCounter = 10;
+            }
+            else if (currentLevel == 47)
+            {
+                movingCounter = 1;
+            }
+        }
+        // These overrides decide movement from other features. Level 36 moves every spot platform,
+        // level 48 moves exactly the shooter platforms, and level 49 moves spot platforms in
+        // addition to the countdown.
+        if (currentLevel == 36 && flag3)
+        {
+            isMoving = true;
+        }
+        else if (currentLevel == 48)
+        {
+            isMoving = flag;
+        }
+        else if (currentLevel == 49 && flag3)
+        {
+            isMoving = true;
+        }
+        PlatformController component = prefabs[prefabName].Spawn(poleRotator, Vector3.zero).GetComponent<PlatformController>();
+        float num = currentAngleRange;
+        // The random offset is uniform in [-range/2, +range/2]. With a range of 20, each platform
+        // turns between -10° and +10° from the previous one.
+        float num2 = (float)(-num) * 0.5f + Random.value * num;
+        float num3 = lastPlatformAngle + num2;
+        // The first platform of a level always sits at 270 so the ball starts straight on it.
+        if (platformsSpawnedThisLevel == 0)
+        {
+            num3 = 270f;
+        }
+        if (appController.leveledChallengeNumber == 0)
+        {
+            if (platformsSpawnedThisLevel < 2)
+            {
+                num3 = 270f;
+            }
+            else
+            {
+                float num4 = 40f;
+                float num5 = 270f;
+                int num6 = platformsSpawnedThisLevel;
+                if (num6 >= 2 && num6 <= 20)
+                {
+                    num6 = 20;
+                }
+                // Tutorial angles: platforms 0 and 1 sit at 270. For indices 2 to 20 the index is
+                // forced to 20, giving sin(π/4·18) = 1, so the angle is 310. Past 20 the angle
+                // walks in 45° steps. For example, index 21 gives sin(π/4·19) ≈ 0.707, so about
+                // 298.3.
+                num3 = num5 + Mathf.Sin(Mathf.PI / 4f * (float)(num6 - 2)) * num4;
+            }
+            // Tutorial mode switches on when the second platform is spawned, and its step state
+            // resets at the same moment.
+            if (platformsSpawnedThisLevel == 1)
+            {
+                tutorialActive = true;
+                tutorialGotCorrectInput = false;
+                tutorialStepIndex = 0;
+            }
+        }
+        lastPlatformAngle = num3;
+        int num7 = platformColorRemap[platformColorIndex];
+        // flag4 marks the platform at totalDistance + 1, except when that is index 1. tail marks
+        // every platform after it, but only when totalDistance is above 3.
+        bool flag4 = platformsSpawnedThisLevel == menuController.totalDistance + 1 && platformsSpawnedThisLevel != 1;
+        bool tail = platformsSpawnedThisLevel > menuController.totalDistance + 1 && menuController.totalDistance > 3;
+        // The tutorial level strips every feature flag, so only plain static platforms appear.
+        if (appController.leveledChallengeNumber == 0)
+        {
+            flag4 = false;
+            tail = false;
+            flag3 = false;
+            isMoving = false;
+            flag = false;
+        }
+        component.Setup(zPos, num3, currentPlatformScale, flag, flag2, flag3, isMoving, this, appController, num7, flag4, tail, appController.RED, appController.LEVELING_ENABLED);
+        float num8 = 0.15f;
+        float num9 = 0.05f;
+        // A new platform takes the current height step so it matches platforms already grown by
+        // spot hits: 0.15 + index·0.05, e.g. 0.35 at step 4.
+        float vScale = num8 + (float)platformHeightIndex * num9;
+        component.SetVerticalScale(vScale);
+        lastSpawnedPlatform = component;
+        platformsSpawnedThisLevel++;
+        spawnedPlatforms.Add(component);
+        return component;
+    }
+
+    private void SpawnNextTube()
+    {
+        float z = 0f;
+        // Tubes are laid end to end, each one tubeLength after the previous one. The first starts
+        // at z 0.
+        float zPos = (!(lastSpawnedTube == null)) ? (lastSpawnedTube.transform.localPosition.z + tubeLength * 1f) : z;
+        SpawnTube(zPos);
+    }
+
+    private void SpawnTube(float zPos)
+    {
+        Vector3 localPosition = Vector3.zero;
+        localPosition.z = zPos;
+        GameObject gameObject = tubePrefab.Spawn(poleRotator, Vector3.zero);
+        gameObject.transform.localPosition = localPosition;
+        lastSpawnedTube = gameObject;
+        spawnedTubes.Add(gameObject);
+    }
+
+    private void SpawnNextPlatform()
+    {
+        if (!(lastSpawnedPlatform == null))
+        {
+            // Spawn spacing is 1.3 separations from the last platform. MovePlatforms then
+            // repositions all platforms at one separation apart.
+            float zPos = lastSpawnedPlatform.GetZPos() + platformZSeparation * 1.3f;
+            string platPrefabName = "p_reg";
+            SpawnPlatform(platPrefabName, zPos);
+        }
+    }
+
+    public List<PlatformController> GetSpawnedPlatforms()
+    {
+        return spawnedPlatforms;
+    }
+
+    public IEnumerator ShootBalls(Transform shooterTransform, PlatformController platform)
+    {
+        // The colour index advances once per shooter hit and wraps at platformColorCount. The
+        // remap then turns it into the palette slot.
+        platformColorIndex++;
+        if (platformColorIndex >= platformColorCount)
+        {
+            platformColorIndex = 0;
+        }
+        Color c = platform.GetInnerColor(platformColorRemap[platformColorIndex]);
+        for (int k = 0; k < platform.explosionParticles.Length; k++)
+        {
+            platform.explosionMaterial[k].color = c;
+            platform.explosionParticles[k].Play();
+        }
+        // Reviving platforms restarts the scale sequence from the base and steps it again per
+        // platform, matching what fresh spawning from this point would give.
+        currentPlatformScale = startPlatformScale;
+        platformScaleDownCounter = platformScaleDownCount;
+        int index = spawnedPlatforms.IndexOf(platform);
+        int count = 0;
+        // One ball goes to the shooter's own platform and to every platform after it. The loop
+        // index doubles as the flight delay and the pitch step.
+        for (int i = index; i < spawnedPlatforms.Count; i++)
+        {
+            PlatformController pc = spawnedPlatforms[i];
+            GameObject ball = ballPrefab.Spawn();
+            Color color = pc.GetInnerColor(platformColorRemap[platformColorIndex]);
+            ball.GetComponent<MeshRenderer>().material.color = color;
+            ball.GetComponent<TrailRenderer>().startColor = color;
+            color.a = 0f;
+            ball.GetComponent<TrailRenderer>().endColor = color;
+            if (appController.leveledChallengeNumber >= 15)
+            {
+                platformScaleDownCounter--;
+                if (platformScaleDownCounter == 0)
+                {
+                    currentPlatformScale -= platformScaleDelta;
+                    if (currentPlatformScale < minPlatformScale)
+                    {
+                        currentPlatformScale = minPlatformScale;
+                    }
+                    platformScaleDownCounter = platformScaleDownCount;
+                }
+            }
+            StartCoroutine(ShootBall(ball, pc, shooterTransform, count, currentPlatformScale));
+            count++;
+        }
+        yield break;
+    }
+
+    private IEnumerator ShootBall(GameObject ball, PlatformController pc, Transform shooterT, int pitchIndex, float platformScale)
+    {
+        ball.SetActive(false);
+        // Balls leave 0.05 s apart, so the tenth ball waits 0.45 s.
+        yield return new WaitForSeconds(0.05f * pitchIndex);
+        ball.SetActive(true);
+        float dur = 0.4f;
+        float time = 0f;
+        while (time < dur)
+        {
+            // Both ends are re-read every frame, so the ball follows the shooter and platform
+            // while they move.
+            Vector3 posBegin = shooterT.position;
+            Vector3 posEnd = pc.GetPos();
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / dur, Tools.Flavor.SIN);
+            Vector3 pos = Vector3.Lerp(posBegin, posEnd, t);
+            ball.transform.position = pos;
+            yield return new WaitForEndOfFrame();
+        }
+        ball.Recycle();
+        PlaySound(clipPlayer, popSound, pitchIndex);
+        StartCoroutine(pc.Revive(platformColorRemap[platformColorIndex], platformScale));
+    }
+
+    private void FadePlatform(PlatformController platform)
+    {
+        if (tutorialActive)
+        {
+            platform.Fade(true);
+            return;
+        }
+        platform.Fade(false);
+    }
+
+    public void FinishFadePlatform()
+    {
+        SpawnNextPlatform();
+    }
+
+    public void SetSliderPos(float perc)
+    {
+        float f = platformCount;
+        // Slider lerp between consecutive landings. With 4 landed and a totalDistance of 9, it
+        // moves from 0.4 to 0.5.
+        float f2 = menuController.totalDistance + 1;
+        float from = f / f2;
+        float f3 = platformCount + 1;
+        float f4 = menuController.totalDistance + 1;
+        float to = f3 / f4;
+        float perc2 = Mathf.Lerp(from, to, perc);
+        menuController.SetSliderPos(perc2, true);
+    }
+
+    public IEnumerator MovePlatforms(float dur, PlatformController hitPlatform, bool hitLastSpot, float bounceDur)
+    {
+        int platCount = spawnedPlatforms.Count;
+        if (platCount == 0)
+        {
+            yield break;
+        }
+        float startZ = spawnedPlatforms[0].GetLocalPos().z;
+        // Each move advances the row by one separation. It goes 0.8 further when the next platform
+        // is a checker, and only half a separation during the tutorial after the first hit.
+        float stopZ = startZ - platformZSeparation;
+        if (player.GetLastPlatform() != null && spawnedPlatforms.Contains(player.GetLastPlatform()) && spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1 < spawnedPlatforms.Count && spawnedPlatforms[spawnedPlatforms.IndexOf(player.GetLastPlatform()) + 1].isChecker)
+        {
+            stopZ -= 0.8f;
+        }
+        if (tutorialActive && tutorialPlatformsHit >= 1)
+        {
+            stopZ = startZ - platformZSeparation * 0.5f;
+        }
+        float time = 0f;
+        while (time < dur)
+        {
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / dur, Tools.Flavor.LINEAR);
+            float currentZ = Mathf.Lerp(startZ, stopZ, t);
+            for (int i = 0; i < platCount; i++)
+            {
+                // The list can shrink during the animation, so the index is re-checked against the
+                // live count.
+                if (i < spawnedPlatforms.Count && !(spawnedPlatforms[i] == null))
+                {
+                    Vector3 localPos = spawnedPlatforms[i].GetLocalPos();
+                    // Positions are rebuilt from the first platform's z plus index·separation, so
+                    // gaps left by removed platforms close up. Checkers sit 1 unit further back.
+                    localPos.z = currentZ + platformZSeparation * (float)i + ((!spawnedPlatforms[i].isChecker) ? 0f : 1f);
+                    spawnedPlatforms[i].SetLocalPos(localPos);
+                }
+            }
+
+            yield return new WaitForEndOfFrame();
+        }
+        float deathZone = -15f;
+        // Platforms are stored in z order, so the scan stops at the first one in front of -15.
+        // Everything before it is behind the death zone.
+        for (int l = 0; l < spawnedPlatforms.Count; l++)
+        {
+            if (spawnedPlatforms[l].GetZPos() >= deathZone)
+            {
+                break;
+            }
+            platformsToRemove.Add(spawnedPlatforms[l]);
+        }
+        int count5 = platformsToRemove.Count;
+        for (int j = 0; j < count5; j++)
+        {
+            platformsToRemove[j]._Recycle();
+            spawnedPlatforms.Remove(platformsToRemove[j]);
+        }
+        platformsToRemove.Clear();
+        // The hit platform fades only after the move. Its fade completion calls
+        // FinishFadePlatform, which spawns the replacement.
+        if (hitPlatform != null)
+        {
+            FadePlatform(hitPlatform);
+        }
+    }
+
+    private void PlaySound(AudioClip clip)
+    {
+        if (appController.soundEnabled)
+        {
+            clipPlayer.PlayOneShot(clip);
+        }
+    }
+
+    private bool UpdateBest(bool waitToSave = false)
+    {
+        bool result = false;
+        if (score > appController.bestScore)
+        {
+            appController.bestScore = score;
+            result = true;
+            if (waitToSave)
+            {
+                StartCoroutine(WaitThenSaveBestScore());
+            }
+            else
+            {
+                appController.SaveBestScore();
+            }
+            menuController.UpdateBestScore(score);
+        }
+        // Every call adds one game played and saves the count straight away.
+        appController.lifetimeTotalGamesPlayed++;
+        appController.SaveLifetimeTotalGamesPlayed();
+        return result;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class RescueButton : MonoBehaviour
+{
+    void OnEnable()
+    {
+    }
+
+    void OnDisable()
+    {
+    }
+}

@@ -1,0 +1,30 @@
+/// <summary>
+/// PlayerPrefs-style short key names; changing a value orphans data already saved under the old
+/// key.
+/// </summary>
+public static class S
+{
+  public static string IsPremium = "premu";
+  public static string SegmentIndex = "segmi";
+
+  public static string FirstLaunch = "first";
+  public static string VibrationEnabled = "vibra";
+  public static string SoundEnabled = "sound";
+  public static string ControlsInverted = "conti";
+  public static string CoinCount = "coinc";
+  public static string BestScore = "bests";
+  public static string ChallengesComplete = "chalc";
+  public static string BallsComplete = "ballc";
+  public static string CurrentBallIndex = "cubai";
+  public static string LastSessionDate = "dateL";
+  public static string DaysInARow = "daysL";
+  public static string MaximumDaysInARow = "mdayL";
+  public static string LifetimeTotalGamesPlayed = "gampL";
+  public static string LifetimeTotalRevivesUsed = "reviL";
+  public static string LastFirebaseRefreshDate = "lfrd_";
+  public static string LeveledChallengeNumber = "lvlcn";
+  public static string CurrentLevel = "culvl";
+  public static string SignTimeStamp = "signTime";
+  public static string SignCount = "signCount";
+
+}

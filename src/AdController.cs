@@ -388,9 +388,23 @@ public class AdController : Singleton<AdController>
     {
         // Ad was displayed and user should receive a reward for watching the video
         hasShownRewardedVideo = true;
+        GameController.isRescue = true;
         // Blocks the resume interstitial for 2 s. Because the time scale may still be 0 here, the
         // count starts once the rewarded ad is dismissed.
         Invoke("ActivateOnResumeInterstitial", 2.0f);
+    }
+
+    void checkForSecondChanceDissmmissed()
+    {
+        if (GameController.isRescue)
+        {
+            GameController.isRescue = false;
+            MenuController menuController = FindObjectOfType<MenuController>();
+            menuController.StopRevive();
+            menuController.HideRevive();
+            GameController gameController = FindObjectOfType<GameController>();
+            gameController.StartCoroutine(gameController.Revive());
+        }
     }
 
     void ActivateOnResumeInterstitial()

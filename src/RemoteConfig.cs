@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Firebase.RemoteConfig;
+using Firebase.Extensions;
 using System.Threading.Tasks;
 using UnityEngine;
 using System;
@@ -41,6 +42,7 @@ public class RemoteConfig : MonoBehaviour
 
     //Set Default Values
     FirebaseRemoteConfig.SetDefaults(defaults);
+    FirebaseRemoteConfig.FetchAsync(DataFetchTimeSpan).ContinueWithOnMainThread(FetchComplete);
     isSeviceReady = true;
 
     FetchAllKeys();
@@ -50,6 +52,7 @@ public class RemoteConfig : MonoBehaviour
 
   void FetchComplete(Task fetchTask)
   {
+    FirebaseRemoteConfig.ActivateFetched();
     FetchAllKeys();
     isSeviceReady = true;
     Singleton<FirebaseController>.Instance.OnFirebaseRemoteConfigServiceReadyStatus();

@@ -5,9 +5,11 @@ public class RescueButton : MonoBehaviour
 {
     void OnEnable()
     {
+        GetComponent<Button>().onClick.AddListener(() => Singleton<AdController>.Instance.ShowRewardedVideo());
     }
 
     void OnDisable()
     {
+        GetComponent<Button>().onClick.RemoveAllListeners();
     }
 }

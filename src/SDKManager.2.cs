@@ -33,6 +33,7 @@ public class SDKManager : MonoBehaviour
 
     private  void InitFB()
     {
+        FB.Init(InitCallback, OnHideUnity);
     }
 
     /// <summary>

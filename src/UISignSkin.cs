@@ -44,6 +44,7 @@ public class UISignSkin : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        InitTime();
         long preTime = appController.signTime;
         System.DateTime curTime = m_CurrentTime.AddSeconds(m_CurrentTS);
         System.DateTime preTime1 = m_CurrentTime.AddSeconds(preTime);

@@ -1,0 +1,6 @@
+/// <summary>
+/// A Library category; nothing reads a member of it.
+/// </summary>
+public class Category
+{
+}

@@ -1,0 +1,13 @@
+// Stand-in for Tenjin's BaseTenjin: the attribution SDK's component, started with an API key (and shared secret).
+using UnityEngine;
+
+public abstract class BaseTenjin : MonoBehaviour
+{
+    public string ApiKey { get; protected set; }
+
+    public string SharedSecret { get; protected set; }
+
+    public abstract void Init(string apiKey);
+
+    public abstract void Init(string apiKey, string sharedSecret);
+}

@@ -1,0 +1,43 @@
+// Stand-in for Unity's Random (UnityEngine): a seedable xorshift128 generator; int Range excludes max, float Range includes it.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static uint s0, s1, s2, s3;
+
+        static Random() { InitState(Environment.TickCount); }
+
+        public static void InitState(int seed)
+        {
+            s0 = (uint)seed;
+            s1 = s0 * 1812433253u + 1u;
+            s2 = s1 * 1812433253u + 1u;
+            s3 = s2 * 1812433253u + 1u;
+        }
+
+        static uint Next()
+        {
+            uint t = s0 ^ (s0 << 11);
+            s0 = s1; s1 = s2; s2 = s3;
+            s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+            return s3;
+        }
+
+        // 0..1, both ends included.
+        public static float value => (Next() & 0x7FFFFFu) / 8388607f;
+
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
+
+        // min..max-1; min when they are equal; when min > max: max+1..min.
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive < maxExclusive)
+                return (int)((long)minInclusive + Next() % (uint)((long)maxExclusive - minInclusive));
+            if (minInclusive > maxExclusive)
+                return (int)((long)minInclusive - Next() % (uint)((long)minInclusive - maxExclusive));
+            return minInclusive;
+        }
+    }
+}

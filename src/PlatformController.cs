@@ -378,7 +378,7 @@ public class PlatformController : MonoBehaviour {
     // A checker platform never carries a spot, whatever the caller asked for.
     this.spotEnabled = spotEnabled && !checker;
     spotObject.SetActive(this.spotEnabled);
-    spotObject.GetComponentInChildren<SpriteRenderer>().enabled = this.spotEnabled;
+    spotObject.GetComponentInChildren<SpriteRenderer>(true).enabled = this.spotEnabled;
     if (this.spotEnabled) {
       spotObject.transform.localScale = spotInitialScale;
       spotObject.transform.localPosition = spotInitialPos;

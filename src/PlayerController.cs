@@ -496,12 +496,12 @@ public class PlayerController : MonoBehaviour
 
     if (onPlatform && !died)
     {
+      if (!onSpot) gameController.OnLandedOnPlatform(platformHadSpot, platformWasMoving, platformHadShooter);
+
       // Keeps bouncing only while the finger is held (or in AUTO); otherwise it freezes until
       // RestartBounce.
       if (appController.AUTO || gameController.fingerDown) StartBounce(!hitLastSpot);
       else FreezeMovement();
-
-      if (!onSpot) gameController.OnLandedOnPlatform(platformHadSpot, platformWasMoving, platformHadShooter);
     }
     else if (!onPlatform)
     {

@@ -256,6 +256,11 @@ public class ShopController : MonoBehaviour
             appController.SaveCurrentBallIndex();
             behindFrost.GetComponent<Animation>().Play("black-frost-out");
             behindFrost.raycastTarget = false;
+            menuController.OnCloseShop();
+            // The tube and the player come back with the chosen ball; Show turns input on, so it
+            // is turned off again until the wait below.
+            gameController.Show(appController.currentBallIndex);
+            gameController.SetInputEnabled(false);
             // Input comes back after 0.3 seconds so the closing tap does not reach gameplay.
             StartCoroutine(gameController.WaitThenEnableInput(0.3f));
         }

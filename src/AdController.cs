@@ -389,6 +389,8 @@ public class AdController : Singleton<AdController>
         // Ad was displayed and user should receive a reward for watching the video
         hasShownRewardedVideo = true;
         GameController.isRescue = true;
+        // The revive countdown stops now, or it could run out in the 0.5 s before the revive.
+        FindObjectOfType<MenuController>().StopRevive();
         // Blocks the resume interstitial for 2 s. Because the time scale may still be 0 here, the
         // count starts once the rewarded ad is dismissed.
         Invoke("ActivateOnResumeInterstitial", 2.0f);
@@ -399,9 +401,7 @@ public class AdController : Singleton<AdController>
         if (GameController.isRescue)
         {
             GameController.isRescue = false;
-            MenuController menuController = FindObjectOfType<MenuController>();
-            menuController.StopRevive();
-            menuController.HideRevive();
+            FindObjectOfType<MenuController>().HideRevive();
             GameController gameController = FindObjectOfType<GameController>();
             gameController.StartCoroutine(gameController.Revive());
         }

@@ -435,6 +435,8 @@ public class MenuController : MonoBehaviour
             // score of 250 gives 2 coins, or 4 when doubled, and any score under 100 gives 0.
             gameController.OnStar((currentScore / 100) * isDouble);
             appController.SaveCoinCount();
+            // Granted once: a later round's death would otherwise pay this level's coins again.
+            IsGetGold = false;
         }
         
         restartButtonObject.SetActive(false);
@@ -1496,12 +1498,14 @@ public class MenuController : MonoBehaviour
 
     /// <summary>
     /// Settings are saved before closing. The panel stops taking raycasts at once but is only
-    /// disabled after the out animation's 0.166 s.
+    /// disabled after the out animation's 0.166 s. The settings count as closed, so the settings
+    /// button's next tap opens them again.
     /// </summary>
     public void OnHideSettings()
     {
         appController.SaveSoundEnabled();
         appController.SaveVibrationEnabled();
+        settingsOpen = false;
 
         settingsPanel.raycastTarget = false;
         settingsPanelAnim.Play("settings-out");

@@ -64,7 +64,11 @@ namespace UnityEngine
         static int level = levels.Length - 1;
 
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = Mathf.Clamp(index, 0, levels.Length - 1);
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
+        {
+            level = Mathf.Clamp(index, 0, levels.Length - 1);
+            Host.Print("[quality] " + level + " " + levels[level]);
+        }
 
         internal static void Clear() => level = levels.Length - 1;
     }

@@ -117,6 +117,11 @@ public static class MainSceneUi
             bool open = (bool)Kit.Get(menu, "settingsOpen");
             settingsPanel.gameObject.SetActive(open);
             settingsPanel.raycastTarget = open;
+            if (open)
+            {
+                // Opening brings the panel back from the out pose its close button left.
+                settingsPanelAnim.Stop();
+            }
         });
         Image sound = Ui.Btn("SoundButton", settingsPanel.transform, "", menu.OnSoundButton, 0, 150).GetComponent<Image>();
         Image vibrate = Ui.Btn("VibrateButton", settingsPanel.transform, "", menu.OnVibrateButton, 0, 0).GetComponent<Image>();
@@ -211,8 +216,9 @@ public static class MainSceneUi
         behindFrost.color = new Color(0f, 0f, 0f, 0.6f);
         behindFrost.raycastTarget = false;
         Ui.Anim(behindFrost.gameObject, "black-frost-in", "black-frost-out");
-        Text shopTitle = Ui.Txt("ShopTitleText", shop.transform, "皮肤", 0, 700, false);
-        GridLayoutGroup grid = Ui.Rect("ShopPanel", shop.transform, false, 0, 100).gameObject.AddComponent<GridLayoutGroup>();
+        // The circles and the locked ball's panels lie on the frost: they go when it fades out.
+        Text shopTitle = Ui.Txt("ShopTitleText", behindFrost.transform, "皮肤", 0, 700, false);
+        GridLayoutGroup grid = Ui.Rect("ShopPanel", behindFrost.transform, false, 0, 100).gameObject.AddComponent<GridLayoutGroup>();
         Image[] circles = new Image[BallCount], covers = new Image[BallCount], ballImages = new Image[BallCount], selects = new Image[BallCount];
         Sprite[] ballSprites = new Sprite[BallCount];
         Texture2D[] ballTextures = new Texture2D[BallCount];
@@ -229,7 +235,7 @@ public static class MainSceneUi
             selects[i] = Ui.Img("ShopBall" + i + "Selected", circle.transform, 0, 0, false);
             Ui.Txt("ShopBall" + i + "InUse", selects[i].transform, "使用中", 0, -80);
         }
-        GameObject levelPanel = Ui.Img("BallLevelPanel", shop.transform, 0, 0, false).gameObject;
+        GameObject levelPanel = Ui.Img("BallLevelPanel", behindFrost.transform, 0, 0, false).gameObject;
         Ui.Anim(levelPanel, "level-panel-pop-in");
         Image ballViewer = Ui.Img("BallViewer", levelPanel.transform, 0, 300);
         Text ballDescription = Ui.Txt("BallDescriptionText", levelPanel.transform, "", 0, 50);
@@ -237,7 +243,7 @@ public static class MainSceneUi
         Text ballSliderText = Ui.Txt("BallSliderText", ballSlider.transform, "");
         GameObject buyButton = Ui.Btn("BuyButton", levelPanel.transform, "购买", shop.OnBuyButton, 0, -250, false).gameObject;
         Ui.Btn("OkButton", levelPanel.transform, "确定", shop.OnOkButton, 0, -400);
-        GameObject actionPanel = Ui.Img("BallActionPanel", shop.transform, 0, 0, false).gameObject;
+        GameObject actionPanel = Ui.Img("BallActionPanel", behindFrost.transform, 0, 0, false).gameObject;
         Ui.Anim(actionPanel, "level-panel-pop-in");
         Image actionViewer = Ui.Img("ActionBallViewer", actionPanel.transform, 0, 300);
         Text actionDescription = Ui.Txt("ActionDescriptionText", actionPanel.transform, "", 0, 50);
@@ -245,26 +251,11 @@ public static class MainSceneUi
         Text actionButtonText = Ui.Txt("ActionButtonText", actionButton.transform, "关注 Instagram");
         Ui.Btn("ActionOkButton", actionPanel.transform, "确定", shop.OnOkButton, 0, -400);
 
-        // The shop button opens the circles; tapped again it closes them (the panel folds back into
-        // the button) and the tube and ball come back with the chosen ball. (During play it has
-        // popped away off screen.)
-        shopButton.onClick.AddListener(() =>
-        {
-            if (shop.GetShopPanelOut())
-            {
-                shop.OnShopButton();
-                menu.OnCloseShop();
-                game.Show(app.currentBallIndex);
-                shopTitle.gameObject.SetActive(false);
-                grid.gameObject.SetActive(false);
-                behindFrost.gameObject.SetActive(false);
-            }
-            else
-            {
-                menu.OnShopButton();
-                shop.OnShopButton();
-            }
-        });
+        // The shop button's two handlers, in this order: the menu hides the tube and ball (it ignores
+        // taps while the shop is out or during play), the shop opens or closes its circles. (During
+        // play the button has popped away off screen.)
+        shopButton.onClick.AddListener(menu.OnShopButton);
+        shopButton.onClick.AddListener(shop.OnShopButton);
 
         // ---- Sign-in panel (UISignSkin wires its own sign, close and toggle)
         sign = Ui.Img("SignPanel", canvas).gameObject.AddComponent<UISignSkin>();

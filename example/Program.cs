@@ -481,6 +481,16 @@ public static class Runner
             {
                 texts.Add(new KeyValuePair<string, string>(go.name, Flat(text.text)));
             }
+            // Ball icons (sign days, wheel slots) by sprite, and the wheel's turn.
+            Image icon = go.GetComponent<Image>();
+            if (icon != null && go.name.EndsWith("Ball"))
+            {
+                texts.Add(new KeyValuePair<string, string>(go.name, "icon " + (icon.sprite != null ? icon.sprite.name : "none")));
+            }
+            if (go.name == "Wheel")
+            {
+                texts.Add(new KeyValuePair<string, string>(go.name, "turned " + F(go.transform.localEulerAngles.z) + " deg"));
+            }
             TextMesh mesh = go.GetComponent<TextMesh>();
             if (mesh != null)
             {
@@ -528,9 +538,10 @@ public static class Runner
     }
 
     // The ball, the pole's turn, and the next platforms' angles from the ball with the drag that
-    // brings each under it, measured on the game's own objects. "next 1" is the one the ball lands
-    // on when its hop ends (the platforms slide one gap towards the ball each hop); "at the ball"
-    // is the one it rests on or has just left.
+    // brings each under it (and its fruit or shooter, taken near their own place), measured on the
+    // game's own objects. "next 1" is the one the ball lands on when its hop ends (the platforms
+    // slide one gap towards the ball each hop); "at the ball" is the one it rests on or has just
+    // left. In the tutorial, whether turning is open and whether the ball waits for the turn.
     static void Look()
     {
         GameController game = Object.FindObjectOfType<GameController>();
@@ -554,37 +565,54 @@ public static class Runner
         Out.WriteLine("look: ball at (" + F(ball.x, "0.00") + ", " + F(ball.y, "0.00") + ", " + F(ball.z, "0.00") + ")"
             + (player.gameObject.activeInHierarchy ? "" : " (hidden)") + ", pole turn " + F(pole.eulerAngles.z) + " deg"
             + (pole.gameObject.activeInHierarchy ? "" : " (hidden)") + (inverted ? ", controls inverted" : ""));
+        // The marketing tools: the loaded background (size, scale), the tubes' meshes, the finger.
+        SpriteRenderer bg = (SpriteRenderer)Kit.Get(game, "backgroundSprite");
+        List<GameObject> tubes = (List<GameObject>)Kit.Get(game, "spawnedTubes");
+        Out.WriteLine("  background " + (bg.gameObject.activeSelf ? "shown" : "hidden") + (bg.sprite == null ? "" : " "
+            + bg.sprite.texture.width + "x" + bg.sprite.texture.height + " px, scale " + F(bg.transform.localScale.y, "0.##"))
+            + ", tube meshes hidden " + tubes.Count(t => !t.GetComponentInChildren<MeshRenderer>(true).enabled) + "/" + tubes.Count
+            + ", finger " + (((Transform)Kit.Get(game, "fingerTransform")).gameObject.activeSelf ? "shown" : "hidden"));
         List<PlatformController> platforms = game.GetSpawnedPlatforms();
         if (platforms == null)
         {
             Out.WriteLine("  no platforms");
             return;
         }
-        int shown = 0;
-        foreach (PlatformController p in platforms.Where(p => p != null && p.gameObject.activeInHierarchy && !p.GetRecycled())
-            .OrderBy(p => p.GetZPos()))
+        // "next 1" is the platform the hop ends on: the one after the platform last landed on (the
+        // game's own order, as MovePlatforms and the tutorial read it); at a round's start (no
+        // landing yet, `completed` cleared by Setup) the one after the start platform.
+        List<PlatformController> live = platforms.Where(p => p != null && p.gameObject.activeInHierarchy && !p.GetRecycled()).ToList();
+        PlatformController lastLanded = player.GetLastPlatform();
+        int next = lastLanded != null && lastLanded.completed && live.Contains(lastLanded) ? live.IndexOf(lastLanded) + 1 : 1;
+        if (game.tutorialActive)
         {
-            float dz = p.GetZPos() - ball.z;
-            // Behind the ball: passed (platforms slide towards the ball, one gap a hop).
-            if (dz < -0.05f)
+            Out.WriteLine("  tutorial: turning " + (game.tutorialAllowRotation && game.tutorialPlatformsHit >= 2 ? "open" : "locked")
+                + (game.tutorialMoving ? "" : ", the ball waits for next 1 to be centred"));
+        }
+        for (int i = Math.Max(0, next - 1); i < live.Count && i < next + 3; i++)
+        {
+            PlatformController p = live[i];
+            if (i < next && Math.Abs(p.GetZPos() - ball.z) > 0.05f)
             {
                 continue;
             }
-            float delta = Mathf.DeltaAngle(ballAngle, Angle(p.GetPos() - axis));
-            // GameController.OnDrag: a drag of DX pixels turns the pole by DX / Screen.width * 360 *
-            // revolutionsToScreenWidths degrees, the other way round with inverted controls.
-            float dx = revolutions == 0f ? 0f : -delta * Screen.width / (revolutions * 360f) * (inverted ? -1f : 1f);
-            string what = (p.GetSpotEnabled() ? " fruit" : "") + (p.GetShooterEnabled() ? " shooter" : "")
-                + (p.GetMovingEnabled() ? " moving" : "") + (p.isChecker ? " checker" : "");
-            string where = dz <= 0.05f ? "at the ball" : "next " + (++shown);
-            Out.WriteLine("  " + where + ": z " + F(p.GetZPos(), "0.00") + ", " + F(delta, "+0.0;-0.0;0.0") + " deg "
-                + (Math.Abs(delta) < 0.5f ? "(centred)" : delta > 0 ? "to the right" : "to the left")
-                + ", move " + Mathf.RoundToInt(dx) + what);
-            if (shown >= 3)
-            {
-                break;
-            }
+            string what = (p.GetSpotEnabled() ? " fruit" + Aim(p.GetSpotPos() - axis, ballAngle, revolutions, inverted) : "")
+                + (p.GetShooterEnabled() ? " shooter" + Aim(p.GetShooterPos() - axis, ballAngle, revolutions, inverted) : "")
+                + (p.GetMovingEnabled() ? " moving" : "") + (p.isChecker ? " checker" : "") + (p.completed ? " landed" : "");
+            Out.WriteLine("  " + (i < next ? "at the ball" : "next " + (i - next + 1)) + ": z " + F(p.GetZPos(), "0.00") + ", "
+                + Aim(p.GetPos() - axis, ballAngle, revolutions, inverted).Substring(4) + what);
         }
+    }
+
+    // "at D deg (centred|to the right|to the left), move DX": the angle from the ball and the drag
+    // that brings it under the ball. GameController.OnDrag: DX pixels turn the pole by DX /
+    // Screen.width * 360 * revolutionsToScreenWidths degrees, the other way with inverted controls.
+    static string Aim(Vector3 v, float ballAngle, float revolutions, bool inverted)
+    {
+        float delta = Mathf.DeltaAngle(ballAngle, Angle(v));
+        float dx = revolutions == 0f ? 0f : -delta * Screen.width / (revolutions * 360f) * (inverted ? -1f : 1f);
+        return " at " + F(delta, "+0.0;-0.0;0.0") + " deg " + (Math.Abs(delta) < 0.5f ? "(centred)" : delta > 0 ? "to the right" : "to the left")
+            + ", move " + Mathf.RoundToInt(dx);
     }
 
     // 0..360 degrees around the z axis.

@@ -1002,6 +1002,7 @@ public class GameController : MonoBehaviour
         }
         tutorialActive = false;
         appController.leveledChallengeNumber = 1;
+        appController.SaveLeveledChallengeNumber();
         menuController.OnEndTutorial();
         HideTutorialAnim();
         if (restart)

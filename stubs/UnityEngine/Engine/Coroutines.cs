@@ -95,6 +95,9 @@ namespace UnityEngine
                 }
                 return;
             }
+            // Unity resumes coroutines in the order they yielded: each yield goes to the back.
+            running.Remove(co);
+            running.Add(co);
             co.yieldFrame = Time.frameCount;
             co.wait = Coroutine.Wait.Frame;
             switch (co.routine.Current)

@@ -13,23 +13,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath;
-
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => Host.InternetReachability;
-
-        public static string persistentDataPath
-        {
-            get
-            {
-                if (dataPath == null)
-                {
-                    dataPath = Path.Combine(Path.GetTempPath(), "unity-standin-" + Environment.ProcessId);
-                    Directory.CreateDirectory(dataPath);
-                }
-                return dataPath;
-            }
-        }
 
         public static void OpenURL(string url) => Host.Print("[url] " + url);
     }
@@ -63,7 +48,6 @@ namespace UnityEngine
         static readonly string[] levels = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         static int level = levels.Length - 1;
 
-        public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {
             level = Mathf.Clamp(index, 0, levels.Length - 1);

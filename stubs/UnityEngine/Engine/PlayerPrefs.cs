@@ -29,11 +29,6 @@ namespace UnityEngine
         {
             if (values.Remove(key)) Write();
         }
-        public static void DeleteAll()
-        {
-            values.Clear();
-            Write();
-        }
         public static void Save() => Write();
 
         static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };

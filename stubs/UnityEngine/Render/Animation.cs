@@ -35,7 +35,6 @@ namespace UnityEngine
         float playStart;         // Time.time when it started
 
         public AnimationClip clip { get; set; }   // the default clip, played by Play()
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
         public void AddClip(AnimationClip clip, string newName)
@@ -46,7 +45,6 @@ namespace UnityEngine
             if (ReferenceEquals(this.clip, null)) this.clip = clip;
         }
         public void RemoveClip(string clipName) => clips.RemoveAll(c => c.Key == clipName);
-        public int GetClipCount() => clips.Count;
         public AnimationClip GetClip(string name)
         {
             foreach (var c in clips) if (c.Key == name) return c.Value;
@@ -115,7 +113,6 @@ namespace UnityEngine
 
         // Systems loop by default, as a new Unity ParticleSystem does: on until stopped.
         public bool isPlaying => playing;
-        public bool isStopped => !playing;
 
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (ParticleSystem p in Affected(withChildren)) p.playing = true; }

@@ -31,9 +31,7 @@ namespace UnityEngine
             }
         }
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         // Host side (not Unity's): what this source played last, and how many plays it made.
         public string lastPlayedClipName { get; private set; }

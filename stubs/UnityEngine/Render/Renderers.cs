@@ -114,7 +114,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
     }
 

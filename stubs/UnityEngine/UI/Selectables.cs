@@ -78,13 +78,10 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
 
         string content = "";
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        // Raised when the user finishes editing (the host's typing ends with it).
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
         public string text
         {

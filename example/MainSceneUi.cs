@@ -39,7 +39,7 @@ public static class MainSceneUi
         };
 
         // ---- Home screen: texts, level bar, coins, start button, finger hint
-        Text title = Ui.Txt("TitleText", home, "Fruit Bounce", 0, 600);
+        Text title = Ui.Txt("TitleText", home, "", 0, 600);
         Ui.Anim(title.gameObject, "text-grow", "text-shrink");
         Text score = Ui.Txt("ScoreText", home, "0", 0, 760, false);
         Ui.Anim(score.gameObject, "text-grow", "text-shrink");

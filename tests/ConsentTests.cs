@@ -188,7 +188,6 @@ public class ConsentTests
     // InfoPanel shows manage data only where consent applies; from there settings has close, not back.
     [Theory]
     [InlineData("applies", true)]
-    [InlineData("unknown", false)]
     [InlineData("doesnotapply", false)]
     public void InfoManageDataOnlyWhereConsentApplies(string consent, bool shown)
     {

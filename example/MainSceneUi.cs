@@ -609,7 +609,6 @@ public static class Ui
         {
             AnimationClip c = new AnimationClip();
             c.name = clip;
-            c.legacy = true;
             animation.AddClip(c, clip);
         }
         return animation;

@@ -27,13 +27,8 @@ namespace Firebase.RemoteConfig
         {
             get
             {
-                string s = StringValue.Trim();
-                if (s.Length == 0)
-                {
-                    return 0;
-                }
                 long l;
-                if (long.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out l))
+                if (long.TryParse(StringValue.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out l))
                 {
                     return l;
                 }

@@ -3,30 +3,17 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps inactive copies of prefabs so platforms, tubes and shooter balls are reused instead of
-/// made and destroyed. Pooled copies wait, deactivated, under the object named ObjectPool.
+/// made and destroyed. Pooled copies wait, deactivated, under the scene's pool object.
 /// </summary>
 public class ObjectPool : MonoBehaviour
 {
-    private static ObjectPool instance;
-
     // Free copies per prefab, and the prefab each spawned copy came from.
     private readonly Dictionary<GameObject, List<GameObject>> pooledObjects = new Dictionary<GameObject, List<GameObject>>();
     private readonly Dictionary<GameObject, GameObject> spawnedObjects = new Dictionary<GameObject, GameObject>();
 
     private static ObjectPool Instance
     {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<ObjectPool>();
-                if (instance == null)
-                {
-                    instance = new GameObject("ObjectPool").AddComponent<ObjectPool>();
-                }
-            }
-            return instance;
-        }
+        get { return Singleton<ObjectPool>.Instance; }
     }
 
     /// <summary>

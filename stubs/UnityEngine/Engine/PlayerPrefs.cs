@@ -42,7 +42,8 @@ namespace UnityEngine
         internal static void Load(string file)
         {
             values.Clear();
-            if (file == null || !File.Exists(file)) return;
+            // No file, or a blank one, is a first launch: nothing saved yet.
+            if (file == null || !File.Exists(file) || File.ReadAllText(file).Trim().Length == 0) return;
             using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
             foreach (JsonProperty p in doc.RootElement.EnumerateObject())
             {

@@ -590,7 +590,7 @@ public static class Ui
 
     public static Sprite Spr(string name)
     {
-        Texture2D texture = new Texture2D(64, 64);
+        Texture2D texture = new Texture2D(64, 64, TextureFormat.RGBA32, false);
         texture.name = name;
         Sprite sprite = Sprite.Create(texture, new UnityEngine.Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         sprite.name = name;

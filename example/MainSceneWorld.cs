@@ -128,7 +128,6 @@ public static class MainSceneWorld
         AudioSource bgAudio = Kit.Add<AudioSource>("BackgroundMusic");
         bgAudio.loop = true;
         ParticleSystem checkerParticle = Particles("CheckerExplosion", null, Vector3.zero);
-        checkerParticle.Stop();
         GameObject finger = Kit.Go("MarketingFinger", null, false);
         finger.transform.localPosition = new Vector3(0f, -4f, -3f);
         finger.AddComponent<SpriteRenderer>().sprite = Ui.Spr("marketing-finger");
@@ -253,10 +252,6 @@ public static class MainSceneWorld
             Particles("ConfettiLeft", go.transform, new Vector3(-1f, 1f, 1f)),
             Particles("ConfettiRight", go.transform, new Vector3(1f, 1f, 1f))
         };
-        foreach (ParticleSystem p in confetti)
-        {
-            p.Stop();
-        }
 
         Set(pc, "appController", app, "gameController", game, "challengesController", challenges,
             "confettiParticles", confetti, "flavorStrings", new[] { "完美!", "太棒了!", "漂亮!", "厉害!" },
@@ -314,7 +309,6 @@ public static class MainSceneWorld
         PlatformController pc = root.AddComponent<PlatformController>();
         Ui.Anim(root, "platform-pop");
         ParticleSystem snake = root.AddComponent<ParticleSystem>();
-        snake.Stop();
 
         Transform platform = Kit.Go("Platform", root.transform).transform;
         Trigger(platform.gameObject, "platform", 0.4f, Vector3.zero);
@@ -353,7 +347,7 @@ public static class MainSceneWorld
         shooter.transform.localPosition = new Vector3(0f, 0.45f, 0f);
         Trigger(shooter, "shooter", 0.7f, Vector3.zero);
         GameObject rod = Kit.Go("Rod", shooter.transform);
-        rod.AddComponent<MeshRenderer>().sharedMaterial = Mat("shooter-rod", Color.gray);
+        rod.AddComponent<MeshRenderer>().sharedMaterial = Mat("shooter-rod", new Color(0.5f, 0.5f, 0.5f));
         GameObject head = Kit.Go("Head", shooter.transform);
         head.transform.localPosition = new Vector3(0f, 0.4f, 0f);
         Animator shooterAnimator = head.AddComponent<Animator>();
@@ -381,7 +375,6 @@ public static class MainSceneWorld
         for (int i = 0; i < explosions.Length; i++)
         {
             explosions[i] = Particles("Explosion" + i, spots, spot.transform.localPosition);
-            explosions[i].Stop();
             explosions[i].GetComponent<ParticleSystemRenderer>().sharedMaterial = explosionMaterials[i];
         }
         GameObject knifeShadow = Kit.Go("KnifeShadow", spots, false);
@@ -393,7 +386,6 @@ public static class MainSceneWorld
         TextMesh wonderfulText = Kit.Add<TextMesh>("WonderfulText", platform, false);
         wonderfulText.transform.localPosition = new Vector3(0f, 1.8f, 0f);
         ParticleSystem yan = Particles("Yan", platform, new Vector3(0f, 0.2f, 0f));
-        yan.Stop();
         GameObject jumpParticle = Kit.Go("JumpParticle", platform, false);
         jumpParticle.AddComponent<ParticleSystem>();
         Transform skillContainer = Kit.Go("SkillFruits", platform).transform;

@@ -16,9 +16,6 @@ public class FirebaseController : Singleton<FirebaseController>
 
     public static RemoteConfig remoteConfig;
 
-    [HideInInspector]
-    public bool isFirebaseInitialized;
-
     private void Start()
     {
         // A duplicate is being destroyed by Singleton's Awake and must not start Firebase again.
@@ -32,7 +29,6 @@ public class FirebaseController : Singleton<FirebaseController>
             DependencyStatus status = task.Result;
             if (status == DependencyStatus.Available)
             {
-                isFirebaseInitialized = true;
                 OnFirebaseInitialized?.Invoke();
             }
             else

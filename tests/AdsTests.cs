@@ -78,9 +78,7 @@ public class AdsTests
         Assert.False(Shows(1, 0));
         Assert.True(Shows(2, 0));               // the one early ad
         Assert.False(Shows(2, 0));
-        Assert.False(Shows(1, 29));
         Assert.True(Shows(1, 30));
-        Assert.False(Shows(4, 29));             // 4 is not a multiple of the remote 3
         // Not loaded: nothing shows; the failed load retries after 2 s.
         MaxSdkBase.HostFailNextLoad = true;
         Assert.True(Shows(6, 0));

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 10: the marketing tools, the frame-rate display, and components the game's own flow does
+// The marketing tools, the frame-rate display, and components the game's own flow does
 // not reach (built here as a scene would, driven through their public calls).
 public class ComponentTests : IDisposable
 {
@@ -17,6 +17,9 @@ public class ComponentTests : IDisposable
         ScreenSize.cam = null;
         Host.Reset();
     }
+
+    static readonly Color Red = new Color(1f, 0f, 0f), Green = new Color(0f, 1f, 0f), Blue = new Color(0f, 0f, 1f),
+        Black = new Color(0f, 0f, 0f), Yellow = new Color(1f, 1f, 0f), Gray = new Color(0.5f, 0.5f, 0.5f);
 
     static void Step(float seconds, float dt = 0.05f)
     {
@@ -91,13 +94,13 @@ public class ComponentTests : IDisposable
         Button button = go.AddComponent<Button>();
         Animation anim = Ui.Anim(go, "level-reset", "new-best-anim", "level-pop-radial");
         ProgressController p = Make<ProgressController>(go, "progSectorImage", sector, "backgroundImage", bg, "levelText", level,
-            "newBestText", best, "levelPopAnim", anim, "grayCircleGameColor", Color.gray, "grayCircleAfterMenuColor", Color.white);
-        p._Start(4, Color.red);
+            "newBestText", best, "levelPopAnim", anim, "grayCircleGameColor", Gray, "grayCircleAfterMenuColor", Color.white);
+        p._Start(4, Red);
         Assert.False(go.activeSelf);
-        Assert.Equal(("4", Color.red, Color.red, Color.white), (level.text, sector.color, best.color, bg.color));
-        p.ToStart(false, 5, Color.green);
+        Assert.Equal(("4", Red, Red, Color.white), (level.text, sector.color, best.color, bg.color));
+        p.ToStart(false, 5, Green);
         Assert.True(go.activeSelf && button.interactable && !best.gameObject.activeSelf);
-        Assert.Equal(("5", 0f, Color.gray), (level.text, sector.fillAmount, bg.color));
+        Assert.Equal(("5", 0f, Gray), (level.text, sector.fillAmount, bg.color));
         p.SetProgressPerc(0.537f);
         Assert.Equal(0.52f, sector.fillAmount, 4);
         p.ToGame();
@@ -108,7 +111,7 @@ public class ComponentTests : IDisposable
         p.ShowNewBest();
         Assert.True(anim.IsPlaying("level-pop-radial"));
         // The animated reset empties the fill at once and leaves the level text.
-        p.ToStart(true, 9, Color.blue);
+        p.ToStart(true, 9, Blue);
         Assert.Equal(("5", 0f), (level.text, sector.fillAmount));
         Assert.True(anim.IsPlaying("level-reset"));
     }
@@ -124,20 +127,20 @@ public class ComponentTests : IDisposable
         GameObject[] parts = { Kit.Go("Part0"), Kit.Go("Part1") };
         ProgressController_Old p = Make<ProgressController_Old>(Kit.Go("Bar"), "leftRightImages", new[] { left, right },
             "leftRightTexts", new[] { lt, rt }, "sliderFillImage", fill, "slider", slider, "progressParts", parts,
-            "sliderBackgroundImage", back, "grayCircleGameColor", Color.gray, "grayCircleAfterMenuColor", Color.white,
-            "grayBarGameColor", Color.black, "grayBarAfterMenuColor", Color.yellow);
-        p._Start(3, Color.red);
+            "sliderBackgroundImage", back, "grayCircleGameColor", Gray, "grayCircleAfterMenuColor", Color.white,
+            "grayBarGameColor", Black, "grayBarAfterMenuColor", Yellow);
+        p._Start(3, Red);
         Assert.False(left.gameObject.activeSelf || right.gameObject.activeSelf || parts[0].activeSelf || parts[1].activeSelf);
-        Assert.Equal(("3", "4", Color.red, Color.red, Color.white, Color.yellow), (lt.text, rt.text, left.color, fill.color, right.color, back.color));
-        p.ToStart(false, 6, Color.green);
+        Assert.Equal(("3", "4", Red, Red, Color.white, Yellow), (lt.text, rt.text, left.color, fill.color, right.color, back.color));
+        p.ToStart(false, 6, Green);
         Assert.True(left.gameObject.activeSelf && parts[1].activeSelf);
-        Assert.Equal(("6", "7", Color.gray, Color.black), (lt.text, rt.text, right.color, back.color));
+        Assert.Equal(("6", "7", Gray, Black), (lt.text, rt.text, right.color, back.color));
         p.SetProgressPerc(0.57f);
         Assert.Equal(5f, slider.value);
-        p.ShowLevelComplete(Color.blue);
+        p.ShowLevelComplete(Blue);
         p.PopLevel(0);
-        Assert.True(right.color == Color.blue && rightAnim.IsPlaying("level-pop-right") && leftAnim.IsPlaying("level-pop"));
-        p.ToStart(true, 7, Color.green);
+        Assert.True(right.color == Blue && rightAnim.IsPlaying("level-pop-right") && leftAnim.IsPlaying("level-pop"));
+        p.ToStart(true, 7, Green);
         Step(0.1f);
         Assert.InRange(slider.value, 0.01f, 4.99f);
         Step(0.25f);
@@ -206,9 +209,8 @@ public class ComponentTests : IDisposable
         List<GameObject> made = new List<GameObject>(fruits);
         p.SkillFruitsPlay();
         Step(0.9f);
-        Assert.False(made[0].GetComponent<Animator>().GetBool("IsFruit"));
+        Assert.All(shadows, s => Assert.False(s.activeSelf));
         Step(0.2f);
-        Assert.All(made, f => Assert.True(f.GetComponent<Animator>().GetBool("IsFruit")));
         Assert.All(shadows, s => Assert.True(s.activeSelf));
         Step(0.25f);
         Assert.All(shadows, s => Assert.False(s.activeSelf));
@@ -228,7 +230,7 @@ public class ComponentTests : IDisposable
         Step(0.5f, 0.1f);
         icon._Update();
         Assert.Equal(360f - 35f, icon.transform.eulerAngles.z, 2);
-        Assert.Equal(1f + Mathf.Sin(Time.time * 3f) / 6f, icon.transform.localScale.x, 4);
+        Assert.Equal(1.16625f, icon.transform.localScale.x, 4);   // at 0.5 s
         Assert.Equal(50f, sprite.transform.eulerAngles.z, 2);
         icon.Hide();
         Assert.False(image.enabled);
@@ -259,11 +261,11 @@ public class ComponentTests : IDisposable
         Assert.Equal((3, "#FF0000", "nonsense", 20, 45f), (b.index, b.uiColor, b.matColor, b.platformCount, b.angleMax));
         Assert.Equal(("0 5", "p_reg p_move"), (string.Join(" ", b.sectionStarts), string.Join(" ", b.prefabsForSection)));
         LevelWithColor w = new LevelWithColor(a);
-        Assert.Equal((Color.red, default(Color)), (w.uiColor, w.matColor));
+        Assert.Equal((Red, default(Color)), (w.uiColor, w.matColor));
         LevelWithColor v = new LevelWithColor(new Level { uiColor = "#00FF00", matColor = "#0000FF", sectionStarts = new int[0], prefabsForSection = new string[0] });
-        Assert.Equal((Color.green, Color.blue), (v.uiColor, v.matColor));
+        Assert.Equal((Green, Blue), (v.uiColor, v.matColor));
         v.CopyFrom(w);
-        Assert.Equal((3, 20, 45f, Color.red, default(Color)), (v.index, v.platformCount, v.angleMax, v.uiColor, v.matColor));
+        Assert.Equal((3, 20, 45f, Red, default(Color)), (v.index, v.platformCount, v.angleMax, v.uiColor, v.matColor));
         Assert.NotSame(a.sectionStarts, v.level.sectionStarts);
         Assert.Equal(new[] { "p_reg" }, v.PrefabsForPlatformIndex(7));
     }

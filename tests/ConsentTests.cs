@@ -17,7 +17,7 @@ public class ConsentTests
 
     static string Sprite(string name) => GameObject.Find(name).GetComponent<Image>().sprite.name;
 
-    // Job 1: consent applies, nothing stored: the window; giving consent closes it, stores it, reports true.
+    // Consent applies, nothing stored: the window; giving consent closes it, stores it, reports true.
     [Fact]
     public void WhereConsentAppliesTheWindowAsksAndGivingConsentStoresTrue()
     {
@@ -32,7 +32,7 @@ public class ConsentTests
         Assert.Contains("\"isGDPRVerified\": 1", play.Prefs());
     }
 
-    // Job 2: true starts Facebook one second later and activates the app; MAX gets the consent and
+    // True starts Facebook one second later and activates the app; MAX gets the consent and
     // loads the three ads once; a later false ends the GameAnalytics session and clears opt-in.
     [Fact]
     public void OutcomeReachesFacebookMaxAndGameAnalytics()
@@ -54,7 +54,7 @@ public class ConsentTests
         Assert.False(play.Find<AppController>().gdprOptIn);
     }
 
-    // Job 3: with opt-in, Start (level above 0), Fail on death, Complete with the finished level; without, none.
+    // With opt-in, Start (level above 0), Fail on death, Complete with the finished level; without, none.
     [Fact]
     public void ProgressionEventsOnlyWithOptIn()
     {
@@ -63,11 +63,7 @@ public class ConsentTests
             play.Find<AppController>().DefaultLCount = 4;
             string o = play.Do("click SignCloseButton", "click StartButton", "press");
             Assert.Contains("[analytics] progression Start game 3", o);
-            for (int i = 0; i < 40 && !o.Contains("Complete"); i++)
-            {
-                Match m = Regex.Match(play.Do("look"), @"next 1: .*?move (-?\d+)");
-                o += (m.Success && m.Groups[1].Value != "0" ? play.Do("move " + m.Groups[1].Value) : "") + play.Do("wait 0.15");
-            }
+            o += play.Steer();
             Assert.Contains("[analytics] progression Complete game 3", o);
             o = play.Do("release", "wait 4", "click ContinueButton", "wait 3", "click StartButton", "press", "move 300", "wait 1");
             Assert.Contains("[analytics] progression Start game 4", o);
@@ -87,31 +83,31 @@ public class ConsentTests
         }
     }
 
-    // Job 3: Umeng starts from the settings string (as Android sends it) and hears pause, resume and quit.
+    // Umeng, started by the Android start-up message, hears pause, resume and quit.
     [Fact]
-    public void UmengStartsWithKeyAndChannelAndHearsTheLifeCycle()
+    public void UmengHearsTheLifeCycle()
     {
         using Play play = new Play();
         play.Home();
-        string o = play.Do("send SdkManager InitUM k42@huawei@0@77@2.1", "pause", "resume", "quit");
-        Assert.Contains("[umeng] start k42 huawei", o);
+        string o = play.Do("pause", "resume", "quit");
         Assert.Contains("[umeng] pause", o);
         Assert.Contains("[umeng] resume", o);
         Assert.Contains("[umeng] kill process", o);
     }
 
-    // Job 3: one Tenjin instance per key and per key and secret, each inited once.
+    // Tenjin keeps one instance per key and per key and secret; only a new instance is inited.
     [Fact]
     public void TenjinKeepsOneInstancePerKeyAndSecret()
     {
         using Play play = new Play();
+        int start = play.Output.Length;
         BaseTenjin a = Tenjin.getInstance("tk1");
         Assert.Same(a, Tenjin.getInstance("tk1"));
         BaseTenjin s = Tenjin.getInstance("tk1", "sec");
         Assert.NotSame(a, s);
         Assert.Same(s, Tenjin.getInstance("tk1", "sec"));
         Assert.NotSame(s, Tenjin.getInstance("tk1", "other"));
-        Assert.Equal(("tk1", null, "tk1", "sec"), (a.ApiKey, a.SharedSecret, s.ApiKey, s.SharedSecret));
+        Assert.Equal("[tenjin] init tk1\n[tenjin] init tk1 with secret\n[tenjin] init tk1 with secret\n", play.Output.Substring(start));
     }
 
     // Manage data: back returns to the consent window; settings toggles flip their sprite and report

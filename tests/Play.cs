@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -39,13 +40,48 @@ public sealed class Play : IDisposable
         {
             Runner.Execute(command);
         }
-        return output.ToString().Substring(start);
+        return Since(start);
     }
+
+    string Since(int start) => output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
+
+    /// <summary>All the run has printed so far.</summary>
+    public string Output => output.ToString();
 
     /// <summary>The loading scene through to the home screen.</summary>
     public string Home()
     {
         return Do("wait 6");
+    }
+
+    /// <summary>
+    /// The drag `look` gives for next 1's centre, or its "fruit" or "shooter"; "avoid": 24 degrees
+    /// beside the centre, away from the fruit (3 px a degree).
+    /// </summary>
+    public static int Drag(string look, string aim = "centre")
+    {
+        string line = Regex.Match(look, "next 1:.*").Value, at = @" at (\S+) deg[^,]*, move (-?\d+)";
+        Match p = Regex.Match(line, ", (\\S+) deg[^,]*, move (-?\\d+)"), f = Regex.Match(line, (aim == "avoid" ? "fruit" : aim) + at);
+        float P(Match m) => float.Parse(m.Groups[1].Value);
+        if (aim == "avoid" && f.Success) return (int)Math.Round((look.Contains("inverted") ? 3 : -3) * (P(p) - Math.Sign(P(f) - P(p)) * 24f));
+        return p.Success ? int.Parse((f.Success ? f : p).Groups[2].Value) : 0;
+    }
+
+    /// <summary>
+    /// Holds the finger and steers by `look` a frame at a time until `until` holds or the round
+    /// ends (with no `until`, until it ends); returns what was printed.
+    /// </summary>
+    public string Steer(Func<bool> until = null, string aim = "centre")
+    {
+        int start = output.GetStringBuilder().Length;
+        bool Active() => (bool)Kit.Get(Find<GameController>(), "roundActive");
+        string look = Do("look");
+        for (int i = 0; i < 6000 && !(until?.Invoke() ?? false) && (Active() || i == 0); i++)
+        {
+            int dx = Drag(look.Substring(look.LastIndexOf("look:")), aim);
+            look = Do(Math.Abs(dx) >= 3 ? "move " + Math.Clamp(dx, -20, 20) : "frames 1", "look");
+        }
+        return Since(start);
     }
 
     public T Find<T>() where T : UnityEngine.Object

@@ -14,19 +14,7 @@ public class RoundEndTests
         return play;
     }
 
-    // Turns the tube so each next platform comes under the ball (look's "move" for next 1).
-    static string Steer(Play play, int steps)
-    {
-        string o = "";
-        for (int i = 0; i < steps; i++)
-        {
-            string look = play.Do("look");
-            Match m = Regex.Match(look, @"next 1: .*?move (-?\d+)");
-            if (!m.Success) break;
-            o += look + (m.Groups[1].Value != "0" ? play.Do("move " + m.Groups[1].Value) : "") + play.Do("wait 0.15");
-        }
-        return o;
-    }
+    static long Landed(Play play) => (long)Kit.Get(play.Find<GameController>(), "platformCount");
 
     static int Score(string show) => int.Parse(Regex.Match(show, @"ScoreText: (\d+)").Groups[1].Value);
 
@@ -34,7 +22,7 @@ public class RoundEndTests
     static Play ReviveOffer()
     {
         Play play = Round("{\"lvlcn\": 3}");
-        Steer(play, 25);
+        play.Steer(() => Landed(play) >= 8);
         string o = play.Do("move 300", "wait 0.6", "show");
         Assert.Contains("panels: ReviveCircle", o);
         Assert.Contains("ReviveCountText: 4", o);
@@ -89,7 +77,8 @@ public class RoundEndTests
         Assert.Contains("pole turn 0.0 deg", o);
         // Re-angled from the last platform: the next ones are near straight ahead.
         Assert.Matches(@"next 1: z -?[\d.]+, [+-]?\d\.\d deg", o);
-        Steer(play, 6);
+        long landed = Landed(play);
+        play.Steer(() => Landed(play) >= landed + 2);
         Assert.True(Score(play.Do("show")) > score);
         // A second death in the same round: no offer, the round ends.
         o = play.Do("move 300", "wait 1", "show");
@@ -97,7 +86,7 @@ public class RoundEndTests
         Assert.Contains("StartButton", play.Do("wait 2", "show"));
         // The next round may revive again.
         play.Do("click StartButton", "press");
-        Steer(play, 25);
+        play.Steer(() => Landed(play) >= 8);
         Assert.Contains("panels: ReviveCircle", play.Do("move 300", "wait 0.6", "show"));
     }
 
@@ -128,7 +117,7 @@ public class RoundEndTests
         play.Home();
         play.Find<AppController>().DefaultLCount = 35;
         play.Do("click SignCloseButton", "click StartButton", "press");
-        string o = Steer(play, 150) + play.Do("release", "wait 1.5", "show");
+        string o = play.Steer() + play.Do("release", "wait 3.5", "show");
         Assert.Contains("progression Complete game 3", o);
         Assert.Contains("[ad] interstitial shown", o);   // over 15 s of play: the MAX interstitial is due
         Assert.Contains("通关了!", o);
@@ -154,7 +143,7 @@ public class RoundEndTests
         play.Home();
         play.Find<AppController>().DefaultLCount = 8;
         play.Do("click SignCloseButton", "click StartButton", "press");
-        string o = Steer(play, 40) + play.Do("wait 1", "show");
+        string o = play.Steer() + play.Do("wait 2", "show");
         Assert.Contains("通关了!", o);
         Assert.Contains("[store] review requested", o);
         Assert.DoesNotContain("[ad] interstitial shown", o);
@@ -191,7 +180,7 @@ public class RoundEndTests
         }
         using Play play = Round("{\"lvlcn\": 3, \"bests\": 190}");
         play.Find<AppController>().revivePlatfromThreshHold = 1000;   // no revive offer to wait out
-        Steer(play, 100);   // a score past 199
+        play.Steer(() => (int)Kit.Get(play.Find<GameController>(), "score") > 199);
         string o = play.Do("move 300", "wait 3", "show");
         Assert.Contains("panels: UnlockView, UnlockPanel", o);
         Assert.Equal(4, play.Find<GameController>().currentUnlockingIndex);

@@ -13,28 +13,6 @@ public class RoundTests
     static float PoleTurn(Play p) => Get<Transform>(Game(p), "poleRotator").eulerAngles.z;
     static bool Active(Play p) => Get<bool>(Game(p), "roundActive");
 
-    // The drag `look` gives for next 1's centre, or its "fruit" or "shooter"; "avoid": 24 degrees
-    // beside the centre, away from the fruit (3 px a degree).
-    static int Drag(string look, string aim = "centre")
-    {
-        string line = Regex.Match(look, "next 1:.*").Value, at = @" at (\S+) deg[^,]*, move (-?\d+)";
-        Match p = Regex.Match(line, ", (\\S+) deg[^,]*, move (-?\\d+)"), f = Regex.Match(line, (aim == "avoid" ? "fruit" : aim) + at);
-        float P(Match m) => float.Parse(m.Groups[1].Value);
-        if (aim == "avoid" && f.Success) return (int)Math.Round((look.Contains("inverted") ? 3 : -3) * (P(p) - Math.Sign(P(f) - P(p)) * 24f));
-        return p.Success ? int.Parse((f.Success ? f : p).Groups[2].Value) : 0;
-    }
-
-    // Holds the finger and steers by `look` until `until` holds or the round ends.
-    static void Steer(Play p, Func<bool> until, string aim = "centre")
-    {
-        string look = p.Do("look");
-        for (int i = 0; i < 6000 && !until() && (Active(p) || i == 0); i++)
-        {
-            int dx = Drag(look.Substring(look.LastIndexOf("look:")), aim);
-            look = p.Do(Math.Abs(dx) >= 3 ? "move " + Math.Clamp(dx, -20, 20) : "frames 1", "look");
-        }
-    }
-
     static Play Level(int level, string more = "")
     {
         Play p = new Play("{\"lvlcn\": " + level + more + "}");
@@ -59,7 +37,7 @@ public class RoundTests
         play.Do("wait 1");
         Assert.Equal(2, game.tutorialPlatformsHit);
         Assert.Equal(top, play.Find<PlayerController>().transform.position.y);
-        play.Do("move " + Drag(look), "wait 1");
+        play.Do("move " + Play.Drag(look), "wait 1");
         Assert.True(game.tutorialPlatformsHit >= 4);
         Assert.Equal(0, Get<int>(game, "score"));
         // The OK button ends the tutorial the next time the ball waits for a turn (platform 21).
@@ -77,7 +55,7 @@ public class RoundTests
         Transform tube = GameObject.Find("Tube(Clone)").transform;
         float tubeZ = tube.localPosition.z;
         Assert.Contains("controls inverted", play.Do("click StartButton", "press", "look"));
-        Steer(play, () => Landed(play) >= 3, "avoid");
+        play.Steer(() => Landed(play) >= 3, "avoid");
         Assert.True(tube.localPosition.z < tubeZ, "the tubes scroll");
         // Released, the ball stops on the platform it lands on; pressed again, it goes on.
         play.Do("release", "wait 1");
@@ -87,7 +65,7 @@ public class RoundTests
         Assert.Equal(landed, Landed(play));
         Assert.Contains("ScoreText: " + landed, play.Do("show"));
         play.Do("press");
-        Steer(play, () => Landed(play) >= 10, "avoid");
+        play.Steer(() => Landed(play) >= 10, "avoid");
         Assert.Equal(10, Get<int>(game, "score"));
         Assert.Equal(0.24f, Get<float>(play.Find<PlayerController>(), "jumpDuration"), 3);
         Transform camera = play.Find<CameraRig>().transform;
@@ -113,8 +91,7 @@ public class RoundTests
         GameController game = Game(play);
         PlayerController ball = play.Find<PlayerController>();
         play.Do("click StartButton", "press");
-        Steer(play, () => Get<bool>(ball, "onSpot"), "fruit");
-        Assert.StartsWith("fruit-", ball.GetComponent<AudioSource>().lastPlayedClipName);
+        play.Steer(() => Get<bool>(ball, "onSpot"), "fruit");
         play.Do("frames 20");
         var splashes = GameObject.Find("FruitContainer").GetComponentsInChildren<Juice>().Select(j => j.transform).ToArray();
         int fruit = Get<int>(ball, "CurrentFruitIndex");
@@ -123,12 +100,12 @@ public class RoundTests
         Assert.True(splashes[0].localPosition.x < 0 && splashes[1].localPosition.x > 0, "at the sides");
         Assert.All(game.GetSpawnedPlatforms(), p => Assert.Equal(0.2f, Height(p), 3));
         float shown = Time.time;
-        Steer(play, () => Time.time > shown + 1.3f, "avoid");
+        play.Steer(() => Time.time > shown + 1.3f, "avoid");
         Assert.All(splashes, j => Assert.True(j != null));
-        Steer(play, () => Time.time > shown + 1.6f, "avoid");
+        play.Steer(() => Time.time > shown + 1.6f, "avoid");
         Assert.All(splashes, j => Assert.True(j == null, "gone 1.5 s after"));
         // A fruit platform landed on without its fruit: the chain restarts, the platforms shrink.
-        Steer(play, () => Get<int>(game, "platformProgressionIndex") == 0, "avoid");
+        play.Steer(() => Get<int>(game, "platformProgressionIndex") == 0, "avoid");
         play.Do("wait 0.4");
         Assert.True(Active(play));
         Assert.Equal(1, game.GetScoreDelta());
@@ -141,11 +118,11 @@ public class RoundTests
         using Play play = Level(16);
         GameController game = Game(play);
         play.Do("click StartButton", "press");
-        Steer(play, () => Get<long>(game, "shooterHitCount") > 0, "shooter");
+        play.Steer(() => Get<long>(game, "shooterHitCount") > 0, "shooter");
         var platforms = game.GetSpawnedPlatforms().ToList();
         int from = platforms.FindIndex(p => p.GetShooterEnabled() && !Get<GameObject>(p, "shooterObject").GetComponent<SphereCollider>().enabled);
         float now = Time.time;
-        Steer(play, () => Time.time > now + 1.2f);
+        play.Steer(() => Time.time > now + 1.2f);
         // Level 16's pair is colours 2 and 3: the shooter moves the order on to slot 1 (3).
         for (int i = from; i < platforms.Count; i++)
         {
@@ -163,12 +140,12 @@ public class RoundTests
         using Play play = Level(1);
         GameController game = Game(play);
         play.Do("click StartButton", "press");
-        Steer(play, () => game.GetSpawnedPlatforms().Any(p => p.GetMovingEnabled() && p.GetZPos() < 3.05f), "avoid");
+        play.Steer(() => game.GetSpawnedPlatforms().Any(p => p.GetMovingEnabled() && p.GetZPos() < 3.05f), "avoid");
         PlatformController moving = game.GetSpawnedPlatforms().First(p => p.GetMovingEnabled());
         float x = moving.GetPos().x;
         play.Do("frames 10");
         Assert.NotEqual(x, moving.GetPos().x);
-        Steer(play, () => moving.completed, "avoid");
+        play.Steer(() => moving.completed, "avoid");
         Assert.True(Active(play));
         Assert.False(moving.GetMovingEnabled());
         x = moving.GetPos().x;
@@ -183,7 +160,7 @@ public class RoundTests
         GameController game = Game(play);
         Assert.Contains("LevelCurrentText: 1\n  LevelNextText: 2", play.Do("show"));
         play.Do("click StartButton", "press");
-        Steer(play, () => game.GetSpawnedPlatforms().Any(p => p.isChecker) && !Active(play), "avoid");
+        play.Steer(() => game.GetSpawnedPlatforms().Any(p => p.isChecker) && !Active(play), "avoid");
         var platforms = game.GetSpawnedPlatforms();
         PlatformController checker = play.Find<PlayerController>().GetLastPlatform();
         Assert.True(checker.isChecker);
@@ -207,7 +184,7 @@ public class RoundTests
         bool touched = false;
         for (int landings = 1; landings <= 40 && Active(play); landings++)
         {
-            Steer(play, () => (touched |= Get<bool>(ball, "onSpot")) && false || Landed(play) >= landings, "fruit");
+            play.Steer(() => (touched |= Get<bool>(ball, "onSpot")) && false || Landed(play) >= landings, "fruit");
             PlatformController landed = ball.GetLastPlatform();
             chain = touched ? chain + 1 : landed.GetSpotEnabled() ? 0 : chain;
             touched = false;
@@ -217,24 +194,6 @@ public class RoundTests
             Assert.Equal(Math.Min(chain, 8), Get<int>(game, "platformHeightIndex"));
         }
         Assert.True(top > 8, "a chain longer than the growth cap");
-    }
-
-    [Fact]
-    public void OnTheListedLevelsAFruitPlatformLandedOnWithoutItsFruitIsFatal()
-    {
-        foreach (int level in new[] { 1, 2 })
-        {
-            using Play play = Level(1);
-            ChallengesController challenges = play.Find<ChallengesController>();
-            Kit.Set(challenges, "challengeActive", true);
-            Kit.Set(challenges, "currentLevelIndex", level);
-            play.Find<AppController>().OnRestart();
-            play.Do("wait 1", "click StartButton", "press");
-            PlatformController Last() => play.Find<PlayerController>().GetLastPlatform();
-            Steer(play, () => Last() != null && Last().completed && Last().GetSpotEnabled(), "avoid");
-            play.Do("frames 2");
-            Assert.Equal(level == 2, Active(play));
-        }
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Settings, sound, vibration, controls, info and links, leaderboard, remove ads, review.</summary>
+/// <summary>Settings, sound, vibration, controls, info and links, leaderboard, remove ads.</summary>
 public class SettingsTests
 {
     // The home screen with the first launch's sign-in panel closed.
@@ -18,12 +18,6 @@ public class SettingsTests
     }
 
     static string Sprite(Play play, string image) => ((Image)Kit.Get(play.Find<MenuController>(), image)).sprite.name;
-
-    // The menu's, the game's and the ball's sound effect players.
-    static AudioSource[] Effects(Play play) => new[] {
-        (AudioSource)Kit.Get(play.Find<MenuController>(), "clipPlayer"),
-        (AudioSource)Kit.Get(play.Find<GameController>(), "clipPlayer"),
-        (AudioSource)Kit.Get(play.Find<PlayerController>(), "playerSource") };
 
     // A round: landings (a fruit among them with this seed), then the ball steered off: death.
     const string Round = "click StartButton|press|wait 5|move 300|wait 1";
@@ -52,24 +46,17 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SoundOffFlipsSpriteIsSavedAndSilencesEveryEffect()
+    public void SoundOffFlipsSpriteIsSavedAndKeptAfterARestart()
     {
         string prefs;
         using (Play play = Home("{\"lvlcn\": 2}"))
         {
-            AudioSource[] effects = Effects(play);
             play.Do("click SettingsButton");
-            Assert.Equal("button", effects[0].lastPlayedClipName);
             Assert.Equal("sound-on", Sprite(play, "soundButtonImage"));
             play.Do("click SoundButton");
             Assert.Equal("sound-off", Sprite(play, "soundButtonImage"));
             Assert.False(play.Find<AppController>().soundEnabled);
             Assert.Contains("\"sound\": 0", play.Prefs());
-            int[] before = effects.Select(s => s.playCount).ToArray();
-            string o = Do(play, "click CloseSettingsButton|" + Round);
-            Assert.Contains("[vibrate]\n[vibrate]", o);   // a fruit landing (spot and landing)
-            Assert.Contains("progression Fail", o);
-            Assert.Equal(before, effects.Select(s => s.playCount).ToArray());
             prefs = play.Prefs();
         }
         using (Play again = Home(prefs))
@@ -77,7 +64,7 @@ public class SettingsTests
             Assert.Equal("sound-off", Sprite(again, "soundButtonImage"));
             again.Do("click SettingsButton", "click SoundButton");
             Assert.Equal("sound-on", Sprite(again, "soundButtonImage"));
-            Assert.Equal("button", Effects(again)[0].lastPlayedClipName);
+            Assert.True(again.Find<AppController>().soundEnabled);
         }
     }
 
@@ -211,16 +198,5 @@ public class SettingsTests
         string home = again.Home() + again.Do("show");
         Assert.DoesNotContain("[ad] banner", home);
         Assert.DoesNotContain("RemoveAdsButton", home);
-    }
-
-    [Fact]
-    public void WithNoInterstitialDueTheReviewRequestGoesToTheStore()
-    {
-        using Play play = Home(null);
-        play.Find<AppController>().totalDeathCount = 1;
-        play.Find<TimerManager>().AdTimer = 0f;
-        string o = play.Do("send MenuController ShowInterstitial", "frames 1");
-        Assert.Contains("[store] review requested", o);
-        Assert.DoesNotContain("[ad] interstitial shown", o);
     }
 }

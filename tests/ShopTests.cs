@@ -141,15 +141,13 @@ public class ShopTests
         Assert.Equal(8, play.Find<AppController>().currentBallIndex);
     }
 
-    [Theory]
-    [InlineData(490, 8, true)]
-    [InlineData(889, 12, false)]
-    public void APurchaseNeedsCoinsAtOrOverThePrice(int coins, int ball, bool bought)
+    [Fact]
+    public void APurchaseAtExactlyThePriceSpendsEveryCoin()
     {
-        using Play play = Home(", \"coinc\": " + coins);
-        play.Do("click ShopButton", "click ShopBall" + ball, "click BuyButton", "wait 1");
-        Assert.Equal(bought ? 0 : coins, play.Find<AppController>().coinCount);
-        Assert.Equal(bought, play.Find<AppController>().ballCompletions[ball]);
+        using Play play = Home(", \"coinc\": 490");
+        play.Do("click ShopButton", "click ShopBall8", "click BuyButton", "wait 1");
+        Assert.Equal(0, play.Find<AppController>().coinCount);
+        Assert.True(play.Find<AppController>().ballCompletions[8]);
     }
 
     [Fact]

@@ -115,10 +115,7 @@ public class MaxSdkAndroid : MaxSdkBase
             if (watched)
             {
                 Host.Print("[ad] rewarded watched");
-                Reward reward = new Reward();
-                reward.Label = "reward";
-                reward.Amount = 1;
-                MaxSdkCallbacks.RewardedReceivedReward(adUnitId, reward);
+                MaxSdkCallbacks.RewardedReceivedReward(adUnitId, new Reward());
             }
             else
             {

@@ -33,8 +33,6 @@ public abstract class MaxSdkBase
 
     public class Reward
     {
-        public string Label;
-        public int Amount;
     }
 
     // Host side (not MAX's API): when true, the next ad load (banner, interstitial or rewarded)

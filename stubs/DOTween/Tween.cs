@@ -9,22 +9,12 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear,
-        InSine,
-        OutSine,
         InOutSine,
-        InQuad,
-        OutQuad,
-        InOutQuad,
-        InCubic,
-        OutCubic,
-        InOutCubic
+        OutQuad
     }
 
     public enum RotateMode
     {
-        // The shortest way to the rotation: each axis of a "by" amount is taken within -180..180.
-        Fast,
         // The full amount, whole turns included.
         FastBeyond360
     }
@@ -54,19 +44,10 @@ namespace DG.Tweening
     {
         internal static float Evaluate(Ease ease, float t)
         {
-            const float HalfPi = Mathf.PI / 2f;
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * HalfPi);
-                case Ease.OutSine: return Mathf.Sin(t * HalfPi);
                 case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return t * (2f - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) / 2f;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) * (-2f * t + 2f) / 2f;
                 default: throw new ArgumentOutOfRangeException(nameof(ease));
             }
         }
@@ -144,14 +125,12 @@ namespace DG.Tweening
     {
         readonly Transform transform;
         readonly Vector3 end;
-        readonly bool snapping;
         Vector3 start;
 
-        internal MoveTweener(Transform transform, Vector3 end, float duration, bool snapping)
+        internal MoveTweener(Transform transform, Vector3 end, float duration)
         {
             this.transform = transform;
             this.end = end;
-            this.snapping = snapping;
             target = transform;
             this.duration = duration;
         }
@@ -163,12 +142,7 @@ namespace DG.Tweening
 
         internal override void Apply(float k)
         {
-            Vector3 p = Vector3.LerpUnclamped(start, end, k);
-            if (snapping)
-            {
-                p = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z));
-            }
-            transform.position = p;
+            transform.position = Vector3.LerpUnclamped(start, end, k);
         }
     }
 
@@ -180,18 +154,12 @@ namespace DG.Tweening
         readonly Vector3 by;
         Vector3 applied;
 
-        internal LocalRotateByTweener(Transform transform, Vector3 by, float duration, RotateMode mode)
+        internal LocalRotateByTweener(Transform transform, Vector3 by, float duration)
         {
             this.transform = transform;
-            this.by = mode == RotateMode.Fast ? new Vector3(Shortest(by.x), Shortest(by.y), Shortest(by.z)) : by;
+            this.by = by;
             target = transform;
             this.duration = duration;
-        }
-
-        static float Shortest(float angle)
-        {
-            float a = Mathf.Repeat(angle + 180f, 360f) - 180f;
-            return a == -180f ? 180f : a;
         }
 
         internal override void Startup()
@@ -210,16 +178,16 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
-            Tweener tween = new MoveTweener(target, endValue, duration, snapping);
+            Tweener tween = new MoveTweener(target, endValue, duration);
             TweenRunner.Add(tween);
             return tween;
         }
 
-        public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode)
         {
-            Tweener tween = new LocalRotateByTweener(target, byValue, duration, mode);
+            Tweener tween = new LocalRotateByTweener(target, byValue, duration);
             TweenRunner.Add(tween);
             return tween;
         }

@@ -1,10 +1,8 @@
-// Stand-in for Tenjin's AndroidTenjin: records the key and secret once; later Init calls on the same component do nothing.
+// Stand-in for Tenjin's AndroidTenjin: each Init prints the key (and whether a secret came with it).
 using UnityEngine;
 
 public class AndroidTenjin : BaseTenjin
 {
-    bool initialized;
-
     public override void Init(string apiKey)
     {
         Init(apiKey, null);
@@ -12,13 +10,6 @@ public class AndroidTenjin : BaseTenjin
 
     public override void Init(string apiKey, string sharedSecret)
     {
-        if (initialized)
-        {
-            return;
-        }
-        initialized = true;
-        ApiKey = apiKey;
-        SharedSecret = sharedSecret;
         Host.Print("[tenjin] init " + apiKey + (sharedSecret != null ? " with secret" : ""));
     }
 }

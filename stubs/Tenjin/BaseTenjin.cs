@@ -3,10 +3,6 @@ using UnityEngine;
 
 public abstract class BaseTenjin : MonoBehaviour
 {
-    public string ApiKey { get; protected set; }
-
-    public string SharedSecret { get; protected set; }
-
     public abstract void Init(string apiKey);
 
     public abstract void Init(string apiKey, string sharedSecret);

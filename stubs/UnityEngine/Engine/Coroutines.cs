@@ -30,7 +30,6 @@ namespace UnityEngine
 
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal Wait wait;
         internal int yieldFrame;
@@ -45,7 +44,7 @@ namespace UnityEngine
 
         internal static void Clear() => running.Clear();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -57,7 +56,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = owner, routine = routine };
             running.Add(co);
             Advance(co);   // runs at once up to its first yield
             return co;
@@ -121,7 +120,7 @@ namespace UnityEngine
                     }
                     break;
                 case IEnumerator nested:   // yield return an IEnumerator: run it as a nested coroutine
-                    Coroutine inner = Start(co.owner, nested, null);
+                    Coroutine inner = Start(co.owner, nested);
                     if (inner != null && !inner.done)
                     {
                         co.wait = Coroutine.Wait.Child;

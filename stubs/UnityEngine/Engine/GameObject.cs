@@ -40,7 +40,6 @@ namespace UnityEngine
 
         internal void SetActiveRaw(bool value) => activeFlag = value;
 
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -98,7 +97,7 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponents<T>()
+        T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             foreach (Component c in components)

@@ -31,18 +31,9 @@ namespace UnityEngine
             entries.Add(new Entry { owner = owner, name = name, method = m, due = Time.time + Mathf.Max(0f, delay), rate = rate });
         }
 
-        internal static void Cancel(MonoBehaviour owner, string name)
-        {
-            foreach (Entry e in entries)
-            {
-                if (ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) e.cancelled = true;
-            }
-            entries.RemoveAll(e => e.cancelled);
-        }
-
         internal static bool Pending(MonoBehaviour owner, string name)
         {
-            return entries.Exists(e => !e.cancelled && ReferenceEquals(e.owner, owner) && (name == null || e.name == name));
+            return entries.Exists(e => !e.cancelled && ReferenceEquals(e.owner, owner) && e.name == name);
         }
 
         // Due calls in time order; a repeating call catches up when a frame is longer than its rate.

@@ -14,7 +14,7 @@ namespace UnityEngine
             string file = Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar) + ".png");
             if (!File.Exists(file)) return null;
             (int w, int h) = Png.Size(File.ReadAllBytes(file));
-            Texture2D tex = new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(file) };
+            Texture2D tex = new Texture2D(w, h, TextureFormat.RGBA32, false) { name = Path.GetFileNameWithoutExtension(file) };
             if (type.IsAssignableFrom(typeof(Texture2D))) return tex;
             if (!type.IsAssignableFrom(typeof(Sprite))) return null;
             Sprite sprite = Sprite.Create(tex, new Rect(0f, 0f, w, h), new Vector2(0.5f, 0.5f));

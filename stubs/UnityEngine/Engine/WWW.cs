@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -12,7 +11,7 @@ namespace UnityEngine
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task<byte[]> load;
 
-        public string url { get; }
+        readonly string url;
 
         public WWW(string url)
         {
@@ -37,21 +36,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone => load.IsCompleted;
-        public override bool keepWaiting => !isDone;
+        public override bool keepWaiting => !load.IsCompleted;
 
-        public string error
-        {
-            get
-            {
-                if (!load.IsCompleted || !load.IsFaulted) return null;
-                Exception e = load.Exception.GetBaseException();
-                return e.Message;
-            }
-        }
-
-        public byte[] bytes => load.IsCompletedSuccessfully ? load.Result : Array.Empty<byte>();
-        public string text => Encoding.UTF8.GetString(bytes);
+        byte[] bytes => load.IsCompletedSuccessfully ? load.Result : Array.Empty<byte>();
 
         // Only the size is kept: width and height from the PNG header.
         public void LoadImageIntoTexture(Texture2D texture)

@@ -61,27 +61,13 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool b) && b;
+        // No animation is drawn, so a parameter has nothing to drive.
+        public void SetBool(string name, bool value) { }
     }
 
+    // No particles are simulated: playing shows nothing.
     public class ParticleSystem : Component
     {
-        bool playing;
-
-        // Systems loop by default, as a new Unity ParticleSystem does: on until stopped.
-        public bool isPlaying => playing;
-
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { foreach (ParticleSystem p in Affected(withChildren)) p.playing = true; }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { foreach (ParticleSystem p in Affected(withChildren)) p.playing = false; }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { }   // no particles are simulated, so none to clear
-
-        IEnumerable<ParticleSystem> Affected(bool withChildren)
-            => withChildren ? gameObject.GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        public void Play() { }
     }
 }

@@ -55,18 +55,17 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
 
-        float min, max = 1f, current;
+        float max = 1f, current;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        public float minValue { get => min; set { min = value; Set(current); } }
         public float maxValue { get => max; set { max = value; Set(current); } }
-        // Kept within minValue..maxValue; a change raises onValueChanged.
+        // Kept within 0..maxValue; a change raises onValueChanged.
         public virtual float value { get => current; set => Set(value); }
 
         void Set(float input)
         {
-            float v = min <= max ? Mathf.Clamp(input, min, max) : Mathf.Clamp(input, max, min);
+            float v = Mathf.Clamp(input, 0f, max);
             if (current == v) return;
             current = v;
             onValueChanged.Invoke(v);

@@ -462,14 +462,16 @@ public static class Runner
         return null;
     }
 
-    // Every text and 3D text on screen (object name and text; repeated names numbered), the panels,
-    // buttons and toggles on screen, the GUI label.
+    // Every text and 3D text on screen (object name and text; repeated names numbered), the loading
+    // scene's notice and the fruit juice splashes by sprite, the panels, buttons and toggles on
+    // screen, the GUI label.
     static void Show()
     {
         List<KeyValuePair<string, string>> texts = new List<KeyValuePair<string, string>>();
         List<string> panels = new List<string>();
         List<string> buttons = new List<string>();
         List<string> toggles = new List<string>();
+        LoadingScene loader = Object.FindObjectOfType<LoadingScene>();
         foreach (GameObject go in Host.SceneObjects.ToList())
         {
             if (!go.activeInHierarchy || HiddenBy(go) != null)
@@ -486,6 +488,19 @@ public static class Runner
             if (icon != null && go.name.EndsWith("Ball"))
             {
                 texts.Add(new KeyValuePair<string, string>(go.name, "icon " + (icon.sprite != null ? icon.sprite.name : "none")));
+            }
+            // The notice image LoadingScene.SwitchHeath picks by channel.
+            if (icon != null && loader != null && icon == loader.m_Heath)
+            {
+                texts.Add(new KeyValuePair<string, string>(go.name, "sprite " + (icon.sprite != null ? icon.sprite.name : "none")));
+            }
+            // A juice splash (MenuController.ShowFruitJuice): its fruitImg's sprite and size.
+            Juice juice = go.GetComponent<Juice>();
+            if (juice != null)
+            {
+                Image splash = (Image)Kit.Get(juice, "fruitImg");
+                texts.Add(new KeyValuePair<string, string>(go.name, "juice " + (splash.sprite != null ? splash.sprite.name : "none")
+                    + ", scale " + F(splash.transform.localScale.x, "0.00")));
             }
             if (go.name == "Wheel")
             {
@@ -538,10 +553,11 @@ public static class Runner
     }
 
     // The ball, the pole's turn, and the next platforms' angles from the ball with the drag that
-    // brings each under it (and its fruit or shooter, taken near their own place), measured on the
-    // game's own objects. "next 1" is the one the ball lands on when its hop ends (the platforms
-    // slide one gap towards the ball each hop); "at the ball" is the one it rests on or has just
-    // left. In the tutorial, whether turning is open and whether the ball waits for the turn.
+    // brings each under it (and its fruit or shooter, taken near their own place), its colour and
+    // scale, measured on the game's own objects. "next 1" is the one the ball lands on when its hop
+    // ends (the platforms slide one gap towards the ball each hop); "at the ball" is the one it
+    // rests on or has just left. In the tutorial, whether turning is open and whether the ball waits
+    // for the turn.
     static void Look()
     {
         GameController game = Object.FindObjectOfType<GameController>();
@@ -599,8 +615,13 @@ public static class Runner
             string what = (p.GetSpotEnabled() ? " fruit" + Aim(p.GetSpotPos() - axis, ballAngle, revolutions, inverted) : "")
                 + (p.GetShooterEnabled() ? " shooter" + Aim(p.GetShooterPos() - axis, ballAngle, revolutions, inverted) : "")
                 + (p.GetMovingEnabled() ? " moving" : "") + (p.isChecker ? " checker" : "") + (p.completed ? " landed" : "");
+            // Its colour (the inner renderer's, as Setup and Revive set it) and scale (width x height).
+            Color c = ((MeshRenderer)Kit.Get(p, "innerRenderer")).sharedMaterial.color;
+            Vector3 size = ((Transform)Kit.Get(p, "platformInner")).localScale;
             Out.WriteLine("  " + (i < next ? "at the ball" : "next " + (i - next + 1)) + ": z " + F(p.GetZPos(), "0.00") + ", "
-                + Aim(p.GetPos() - axis, ballAngle, revolutions, inverted).Substring(4) + what);
+                + Aim(p.GetPos() - axis, ballAngle, revolutions, inverted).Substring(4) + what
+                + ", colour (" + F(c.r, "0.00") + ", " + F(c.g, "0.00") + ", " + F(c.b, "0.00") + ", " + F(c.a, "0.00") + ")"
+                + ", scale " + F(size.x, "0.00") + " x " + F(size.y, "0.00"));
         }
     }
 

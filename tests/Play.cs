@@ -74,7 +74,8 @@ public sealed class Play : IDisposable
     public string Steer(Func<bool> until = null, string aim = "centre")
     {
         int start = output.GetStringBuilder().Length;
-        bool Active() => (bool)Kit.Get(Find<GameController>(), "roundActive");
+        GameController game = Find<GameController>();
+        bool Active() => (bool)Kit.Get(game, "roundActive");
         string look = Do("look");
         for (int i = 0; i < 6000 && !(until?.Invoke() ?? false) && (Active() || i == 0); i++)
         {
@@ -83,6 +84,9 @@ public sealed class Play : IDisposable
         }
         return Since(start);
     }
+
+    /// <summary>The platforms landed on this round.</summary>
+    public long Landed() => (long)Kit.Get(Find<GameController>(), "platformCount");
 
     public T Find<T>() where T : UnityEngine.Object
     {

@@ -14,15 +14,13 @@ public class RoundEndTests
         return play;
     }
 
-    static long Landed(Play play) => (long)Kit.Get(play.Find<GameController>(), "platformCount");
-
     static int Score(string show) => int.Parse(Regex.Match(show, @"ScoreText: (\d+)").Groups[1].Value);
 
     // More than revivePlatfromThreshHold (5) platforms landed, then the ball is steered off: the offer.
     static Play ReviveOffer()
     {
         Play play = Round("{\"lvlcn\": 3}");
-        play.Steer(() => Landed(play) >= 8);
+        play.Steer(() => play.Landed() >= 8);
         string o = play.Do("move 300", "wait 0.6", "show");
         Assert.Contains("panels: ReviveCircle", o);
         Assert.Contains("ReviveCountText: 4", o);
@@ -77,8 +75,8 @@ public class RoundEndTests
         Assert.Contains("pole turn 0.0 deg", o);
         // Re-angled from the last platform: the next ones are near straight ahead.
         Assert.Matches(@"next 1: z -?[\d.]+, [+-]?\d\.\d deg", o);
-        long landed = Landed(play);
-        play.Steer(() => Landed(play) >= landed + 2);
+        long landed = play.Landed();
+        play.Steer(() => play.Landed() >= landed + 2);
         Assert.True(Score(play.Do("show")) > score);
         // A second death in the same round: no offer, the round ends.
         o = play.Do("move 300", "wait 1", "show");
@@ -86,7 +84,7 @@ public class RoundEndTests
         Assert.Contains("StartButton", play.Do("wait 2", "show"));
         // The next round may revive again.
         play.Do("click StartButton", "press");
-        play.Steer(() => Landed(play) >= 8);
+        play.Steer(() => play.Landed() >= 8);
         Assert.Contains("panels: ReviveCircle", play.Do("move 300", "wait 0.6", "show"));
     }
 

@@ -9,7 +9,6 @@ public class RoundTests
 {
     static GameController Game(Play p) => p.Find<GameController>();
     static T Get<T>(object o, string field) => (T)Kit.Get(o, field);
-    static long Landed(Play p) => Get<long>(Game(p), "platformCount");
     static float PoleTurn(Play p) => Get<Transform>(Game(p), "poleRotator").eulerAngles.z;
     static bool Active(Play p) => Get<bool>(Game(p), "roundActive");
 
@@ -55,17 +54,17 @@ public class RoundTests
         Transform tube = GameObject.Find("Tube(Clone)").transform;
         float tubeZ = tube.localPosition.z;
         Assert.Contains("controls inverted", play.Do("click StartButton", "press", "look"));
-        play.Steer(() => Landed(play) >= 3, "avoid");
+        play.Steer(() => play.Landed() >= 3, "avoid");
         Assert.True(tube.localPosition.z < tubeZ, "the tubes scroll");
         // Released, the ball stops on the platform it lands on; pressed again, it goes on.
         play.Do("release", "wait 1");
-        long landed = Landed(play);
+        long landed = play.Landed();
         Assert.True(game.gameplayFrozen);
         play.Do("wait 1");
-        Assert.Equal(landed, Landed(play));
+        Assert.Equal(landed, play.Landed());
         Assert.Contains("ScoreText: " + landed, play.Do("show"));
         play.Do("press");
-        play.Steer(() => Landed(play) >= 10, "avoid");
+        play.Steer(() => play.Landed() >= 10, "avoid");
         Assert.Equal(10, Get<int>(game, "score"));
         Assert.Equal(0.24f, Get<float>(play.Find<PlayerController>(), "jumpDuration"), 3);
         Transform camera = play.Find<CameraRig>().transform;
@@ -184,7 +183,7 @@ public class RoundTests
         bool touched = false;
         for (int landings = 1; landings <= 40 && Active(play); landings++)
         {
-            play.Steer(() => (touched |= Get<bool>(ball, "onSpot")) && false || Landed(play) >= landings, "fruit");
+            play.Steer(() => (touched |= Get<bool>(ball, "onSpot")) && false || play.Landed() >= landings, "fruit");
             PlatformController landed = ball.GetLastPlatform();
             chain = touched ? chain + 1 : landed.GetSpotEnabled() ? 0 : chain;
             touched = false;

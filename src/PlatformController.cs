@@ -157,9 +157,9 @@ public class PlatformController : MonoBehaviour {
   }
 
   public float GetZRotation() {
-    // Undoes the +90 applied in SetPosForAngle and Setup, giving back the slot angle in degrees.
-    // It uses Unity's 0..360 euler range, so a slot at 300 reads 300 and not -60.
-    return (transform.localEulerAngles.z - 90);
+    // Undoes the +90 that SetPosForAngle and Setup give the platform transform, giving back the
+    // slot angle in degrees in 0..360, so a slot at 300 reads 300 and not -60.
+    return (platformTransform.localEulerAngles.z + 270) % 360;
   }
 
   public Vector3 GetPos() {

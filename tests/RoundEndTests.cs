@@ -63,7 +63,19 @@ public class RoundEndTests
         int score = Score(play.Do("wait 3.6", "show"));
         play.Do("click ReviveButton");
         Assert.Equal(0f, Time.timeScale);   // the game waits while the video plays
-        string o = play.Do("wait 0.7", "show");
+        // Each platform turns from where it stands to its new angle: none swings over the top.
+        GameController game = play.Find<GameController>();
+        string Frames(int n)
+        {
+            string printed = "";
+            for (int i = 0; i < n; i++)
+            {
+                printed += play.Do("frames 1");
+                Assert.All(game.GetSpawnedPlatforms(), p => Assert.True(p.GetLocalPos().y < 0f));
+            }
+            return printed;
+        }
+        string o = Frames(42) + play.Do("show");
         Assert.Contains("rewarded watched", o);
         Assert.Equal(1f, Time.timeScale);
         Assert.DoesNotContain("ReviveCircle", o);
@@ -71,7 +83,7 @@ public class RoundEndTests
         Assert.DoesNotContain("StartButton", o);   // the round goes on, not a new one
         Assert.Equal(score, Score(o));
         Assert.False(GameController.isRescue);
-        o = play.Do("wait 0.8", "look");
+        o = Frames(48) + play.Do("look");
         Assert.Contains("pole turn 0.0 deg", o);
         // Re-angled from the last platform: the next ones are near straight ahead.
         Assert.Matches(@"next 1: z -?[\d.]+, [+-]?\d\.\d deg", o);

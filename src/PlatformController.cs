@@ -735,8 +735,7 @@ public class PlatformController : MonoBehaviour {
 
   /// <summary>
   /// After 1 s the fruits are sliced, after 2 s they are destroyed, and the shadows show for the
-  /// first 0.2 s of the slice. The shadows themselves are never destroyed, so they build up over
-  /// repeated casts.
+  /// first 0.2 s of the slice, then are destroyed too.
   /// </summary>
   public void SkillFruitsPlay() {
     Invoke("PlaySkill", 1);
@@ -768,8 +767,10 @@ public class PlatformController : MonoBehaviour {
 
   void HideSkillShadow() {
     for (int i = 0; i < m_SkillShadowList.Count; ++i) {
-      m_SkillShadowList[i].SetActive(false);
+      Destroy(m_SkillShadowList[i]);
     }
+
+    m_SkillShadowList.Clear();
   }
 
   public bool isChecker;

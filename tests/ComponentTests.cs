@@ -212,8 +212,10 @@ public class ComponentTests : IDisposable
         Assert.All(shadows, s => Assert.False(s.activeSelf));
         Step(0.2f);
         Assert.All(shadows, s => Assert.True(s.activeSelf));
+        List<GameObject> shown = new List<GameObject>(shadows);
         Step(0.25f);
-        Assert.All(shadows, s => Assert.False(s.activeSelf));
+        Assert.Empty(shadows);
+        Assert.All(shown, s => Assert.True(s == null, "destroyed, not left to build up"));
         Step(0.55f);
         Assert.Equal(5, fruits.Count);
         Step(0.3f);

@@ -57,7 +57,8 @@ public class TestFPX : MonoBehaviour
             }
         }
         // More than 30 samples under 45 fps, about 6 seconds in total, lowers the shared quality
-        // index by one and never below 1.
+        // index by one and never below 1. The samples are then cleared, so the next step down
+        // needs new slow ones.
         if (num > 30)
         {
             if (index > 1)
@@ -65,6 +66,7 @@ public class TestFPX : MonoBehaviour
                 index--;
             }
             SetPlayerQuality(index);
+            countlist.Clear();
         }
     }
 

@@ -81,8 +81,10 @@ public class ComponentTests : IDisposable
         Assert.Contains("gui label: 30.00", play.Do("fps 30", "wait 4", "show"));
         Assert.DoesNotContain("[quality]", play.Do("send FPSCounter SetQuality"));
         Assert.Contains("[quality] 2 Medium", play.Do("wait 4", "send FPSCounter SetQuality"));
-        Assert.Contains("[quality] 1 Low", play.Do("send FPSCounter SetQuality", "send FPSCounter SetQuality"));
-        Assert.DoesNotContain("[quality] 0", play.Do("send FPSCounter SetQuality"));
+        // The step clears the samples: the next one needs more than 30 new slow ones.
+        Assert.DoesNotContain("[quality]", play.Do("send FPSCounter SetQuality"));
+        Assert.Contains("[quality] 1 Low", play.Do("wait 8", "send FPSCounter SetQuality"));
+        Assert.DoesNotContain("[quality] 0", play.Do("wait 8", "send FPSCounter SetQuality"));
     }
 
     [Fact]

@@ -318,7 +318,8 @@ public class ShopController : MonoBehaviour
 
     /// <summary>
     /// isBuySkin and currentSkinMoney come from the last UpdateLevelPanel call, so they reflect the
-    /// coin count when the panel opened, not at tap time.
+    /// coin count when the panel opened, not at tap time. A purchase clears isBuySkin, so a second
+    /// tap on the same panel buys nothing.
     /// </summary>
     public void OnBuyButton()
     {
@@ -326,6 +327,7 @@ public class ShopController : MonoBehaviour
         var money = currentSkinMoney;
         if(isBuySkin)
         {
+            isBuySkin = false;
             StartCoroutine(WaitThenUnlock(index));
             // Coins are spent by passing a negative amount, then saved.
             gameController.OnStar(-money);

@@ -145,7 +145,8 @@ public class ShopTests
     public void APurchaseAtExactlyThePriceSpendsEveryCoin()
     {
         using Play play = Home(", \"coinc\": 490");
-        play.Do("click ShopButton", "click ShopBall8", "click BuyButton", "wait 1");
+        // A second tap before the unlock view comes buys nothing more.
+        play.Do("click ShopButton", "click ShopBall8", "click BuyButton", "click BuyButton", "wait 1");
         Assert.Equal(0, play.Find<AppController>().coinCount);
         Assert.True(play.Find<AppController>().ballCompletions[8]);
     }

@@ -15,9 +15,10 @@ public class URLButton : MonoBehaviour
 
     /// <summary>
     /// The link is read from the first child's Text at click time, trimmed of spaces; buttons
-    /// without such a child do nothing.
+    /// without such a child do nothing. The listener is added once, in Start, so a button that is
+    /// hidden and shown again still opens the link once a click.
     /// </summary>
-    private void OnEnable()
+    private void Start()
     {
         thisButton.onClick.AddListener(() =>
         {

@@ -130,6 +130,9 @@ public class SettingsTests
         Assert.Contains("[url] http://gamestudio.example/terms/termsofuse.html", o);
         Assert.Contains("[url] mailto:support@gamestudio.example", o);
         Assert.DoesNotContain("InfoWindow", play.Do("click InfoCloseButton", "show"));
+        // Shown again, a link opens once a tap.
+        o = play.Do("click InfoButton", "click TermsLinkButton");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(o, "termsofuse"));
     }
 
     [Fact]

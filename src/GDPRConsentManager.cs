@@ -115,13 +115,17 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
             bool isAdsOn = PlayerPrefs.GetInt("toggleads", 0) == 0;
 
             // Consent was given earlier but a toggle is off now, so the fix alert opens and the
-            // verified flag is cleared.
+            // verified flag is cleared. With both toggles on, the consent stands and is reported.
             if (!isAnalyticsOn || !isAdsOn)
             {
                 //Open FixConsentAlertWindow
                 fixConsentAlertWindow.SetActive(true);
                 currentActiveWindow = fixConsentAlertWindow;
                 OnGDPRStatusChange(false);
+            }
+            else
+            {
+                OnGDPRStatusChange(true);
             }
         }
     }

@@ -138,10 +138,11 @@ public class ConsentTests
         Assert.Contains("\"isGDPRVerified\": 1", play.Prefs());
     }
 
-    // Stored verification (a restart with the same prefs) and Unknown skip every window and report
-    // true; "does not apply" records consent with no window.
+    // Stored verification (a restart with the same prefs), consent taken with both toggles on, and
+    // Unknown skip every window and report true; "does not apply" records consent with no window.
     [Theory]
     [InlineData("{\"isGDPRVerified\": 1}", "applies")]
+    [InlineData("{\"hasConsentTaken\": 1}", "applies")]
     [InlineData(null, "unknown")]
     [InlineData(null, "doesnotapply")]
     public void WithoutAskingTheOutcomeIsTrue(string prefs, string consent)
@@ -150,7 +151,7 @@ public class ConsentTests
         string o = play.Do("show");
         Assert.DoesNotContain("Consent", Panels(o));
         Assert.True(play.Find<AppController>().gdprOptIn);
-        Assert.Equal(consent == "doesnotapply", play.Prefs().Contains("\"hasConsentTaken\": 1"));
+        Assert.Equal(consent == "doesnotapply" || prefs == "{\"hasConsentTaken\": 1}", play.Prefs().Contains("\"hasConsentTaken\": 1"));
     }
 
     // Consent taken earlier but a toggle stored off: the fix alert (false); fix opens settings,

@@ -598,8 +598,8 @@ public class GameController : MonoBehaviour
 
     /// <summary>
     /// Score unlocks fire when a threshold lies between the last seen best and the current best, so
-    /// each is crossed once. Games-played unlocks fire while not yet completed. Only the first
-    /// queued unlock is shown per call; the rest wait in indicesToUnlock.
+    /// each is crossed once. Games-played unlocks fire while not yet completed or queued. Only the
+    /// first queued unlock is shown per call; the rest wait in indicesToUnlock.
     /// </summary>
     public bool CheckForUnlock(bool cameFromLevel)
     {
@@ -623,19 +623,19 @@ public class GameController : MonoBehaviour
                 indicesToUnlock.Add(7);
             }
         }
-        if (appController.lifetimeTotalGamesPlayed >= 2 && !appController.ballCompletions[0])
+        if (appController.lifetimeTotalGamesPlayed >= 2 && !appController.ballCompletions[0] && !indicesToUnlock.Contains(0))
         {
             indicesToUnlock.Add(0);
         }
-        if (appController.lifetimeTotalGamesPlayed >= 10 && !appController.ballCompletions[1])
+        if (appController.lifetimeTotalGamesPlayed >= 10 && !appController.ballCompletions[1] && !indicesToUnlock.Contains(1))
         {
             indicesToUnlock.Add(1);
         }
-        if (appController.lifetimeTotalGamesPlayed >= 40 && !appController.ballCompletions[2])
+        if (appController.lifetimeTotalGamesPlayed >= 40 && !appController.ballCompletions[2] && !indicesToUnlock.Contains(2))
         {
             indicesToUnlock.Add(2);
         }
-        if (appController.lifetimeTotalGamesPlayed >= 99 && !appController.ballCompletions[3])
+        if (appController.lifetimeTotalGamesPlayed >= 99 && !appController.ballCompletions[3] && !indicesToUnlock.Contains(3))
         {
             indicesToUnlock.Add(3);
         }
@@ -958,7 +958,11 @@ public class GameController : MonoBehaviour
         oldTouchPosition = Vector2.zero;
         rotationVelocity = 0f;
         roundActive = false;
-        appController.lifetimeTotalGamesPlayed++;
+        // In leveling mode AddToScore's UpdateBest has already counted this game.
+        if (!appController.LEVELING_ENABLED)
+        {
+            appController.lifetimeTotalGamesPlayed++;
+        }
         StartCoroutine(WaitThenSaveLifetimeTotalGamesPlayed());
         if (appController.vibrationEnabled)
         {

@@ -170,6 +170,7 @@ public class RoundTests
         Assert.Contains("Level 1\\n通关了!", show);
         Assert.Contains("钻石: 6", show);
         Assert.Contains("\"lvlcn\": 2", play.Prefs());
+        Assert.Equal(1, play.Find<AppController>().lifetimeTotalGamesPlayed);
     }
 
     [Fact]

@@ -77,6 +77,7 @@ public class MenuController : MonoBehaviour
     [SerializeField] Image progressMask;
     public int totalDistance = 0;
     private float progressValue = 0;
+    private IEnumerator slideProgressCoroutine;
     [SerializeField] Slider levelProgressSlider;
     [SerializeField] Text[] levelProgressEndpoints;
 
@@ -203,16 +204,16 @@ public class MenuController : MonoBehaviour
         }
         if (appController.CH)
         {
-            UpdateRadialCircle();
             radialCircleAnim.gameObject.SetActive(true);
+            UpdateRadialCircle();
         }
-        // This runs after the LEVELING_ENABLED check and overrides it. The level bar is hidden
-        // while in the tutorial, whatever the mode.
+        // This runs after the LEVELING_ENABLED check. The level bar is hidden while in the
+        // tutorial, whatever the mode, and shown after it only in leveling mode.
         if (appController.leveledChallengeNumber == 0)
         {
             levelProgressSlider.gameObject.SetActive(false);
         }
-        else
+        else if (appController.LEVELING_ENABLED)
         {
             levelProgressSlider.gameObject.SetActive(true);
         }
@@ -349,10 +350,14 @@ public class MenuController : MonoBehaviour
         {
 
             // The start button hides only if the game accepted the start. A refused start leaves
-            // it visible.
+            // it visible and tappable.
             if (gameController.TryStartRound())
             {
                 startButtonObject.SetActive(false);
+            }
+            else
+            {
+                startButtonClickable = true;
             }
         }
         else
@@ -362,6 +367,8 @@ public class MenuController : MonoBehaviour
             } else if (shopController.GetShopPanelOut()) {
                 shopController.OnShopButton();
             }
+            // Closing a panel starts nothing, so the next tap may start the round.
+            startButtonClickable = true;
         }
     }
 
@@ -752,7 +759,7 @@ public class MenuController : MonoBehaviour
 
             if (appController.leveledChallengeNumber > 2)
             {
-                Invoke("PlayAd", 1000f);
+                Invoke("PlayAd", 1f);
             }
         }
 
@@ -808,8 +815,12 @@ public class MenuController : MonoBehaviour
     public void SetProgressPerc(int platformCount, float dur)
     {
         float value = (float)platformCount / (float)totalDistance;
-        StopCoroutine("SlideProgressPerc");
-        StartCoroutine(SlideProgressPerc(value, dur));
+        if (slideProgressCoroutine != null)
+        {
+            StopCoroutine(slideProgressCoroutine);
+        }
+        slideProgressCoroutine = SlideProgressPerc(value, dur);
+        StartCoroutine(slideProgressCoroutine);
     }
 
     /// <summary>
@@ -845,7 +856,7 @@ public class MenuController : MonoBehaviour
 
         value = Mathf.Clamp(value, 0f, 1f);
         Vector2 p = sliderEndpoints[0].anchoredPosition +
-            (Vector2.right * (sliderEndpoints[1].anchoredPosition.x - sliderEndpoints[0].anchoredPosition.x) * progressValue);
+            (Vector2.right * (sliderEndpoints[1].anchoredPosition.x - sliderEndpoints[0].anchoredPosition.x) * Mathf.Clamp(progressValue, 0f, 1f));
         if (!float.IsNaN(p.x) && !float.IsNaN(p.y))
         {
             handleImage.gameObject.GetComponent<RectTransform>().anchoredPosition = p;
@@ -1217,8 +1228,8 @@ public class MenuController : MonoBehaviour
             levelProgressSlider.gameObject.SetActive(true);
             if (appController.CH)
             {
-                UpdateRadialCircle();
                 radialCircleAnim.gameObject.SetActive(true);
+                UpdateRadialCircle();
             }
         }
         else

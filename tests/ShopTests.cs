@@ -71,6 +71,17 @@ public class ShopTests
     }
 
     [Fact]
+    public void AStartTapWhileTheShopIsOutClosesItAndTheNextTapStarts()
+    {
+        using Play play = Home();
+        play.Do("click ShopButton");
+        play.Find<MenuController>().OnStartButton();
+        Assert.False(play.Find<ShopController>().GetShopPanelOut());
+        play.Do("wait 0.5", "click StartButton", "wait 1");
+        Assert.True((bool)Kit.Get(play.Find<GameController>(), "roundActive"));
+    }
+
+    [Fact]
     public void AnUnlockedBallIsSelectedPlayedAndKeptAfterARestart()
     {
         string saved;

@@ -81,8 +81,8 @@ public class UISignSkin : MonoBehaviour
     private void ShowUI()
     {
         InitTime();
-        SetSignBtnActive();
         m_SignDay = appController.signCount;
+        SetSignBtnActive();
 
         //大于7天重置
         if (m_SignDay >= 7)
@@ -110,6 +110,7 @@ public class UISignSkin : MonoBehaviour
     public void Show()
     {
         ShowUI();
+        InitSkin();
         gameObject.SetActive(true);
     }
 

@@ -202,7 +202,7 @@ public class AdController : Singleton<AdController>
         return false;
     }
 
-    #region Apploviin Max
+    #region AppLovin Max
 
     void OnEnable()
     {
@@ -437,7 +437,7 @@ public class AdController : Singleton<AdController>
     }
     #endregion RewardedAds Callback
 
-    #endregion Apploviin Max
+    #endregion AppLovin Max
 
     #region General
 

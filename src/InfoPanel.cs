@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class InfoPanel : MonoBehaviour
 {
-    #region MauiManageConsent
+    #region MaxManageConsent
 
     public GameObject btnManageData;
 

@@ -47,18 +47,18 @@ public class UISignSkin : MonoBehaviour
         InitTime();
         long preTime = appController.signTime;
         System.DateTime curTime = m_CurrentTime.AddSeconds(m_CurrentTS);
-        System.DateTime preTime1 = m_CurrentTime.AddSeconds(preTime);
+        System.DateTime preDateTime = m_CurrentTime.AddSeconds(preTime);
 
         // The panel opens on the first run or when at least 8 hours have passed since the stored
         // sign time.
-        var value = (curTime - preTime1).TotalHours;
+        var hoursPassed = (curTime - preDateTime).TotalHours;
         if (preTime == 0)
         {
             gameObject.SetActive(true);
         }
         else
         {
-            if (value >= 8)
+            if (hoursPassed >= 8)
             {
                 gameObject.SetActive(true);
             }
@@ -157,10 +157,10 @@ public class UISignSkin : MonoBehaviour
     {
         for (int i = 0; i < m_SignItemList.Count; i++)
         {
-            SignConfigItem items = m_SignItemCountList[i];
+            SignConfigItem config = m_SignItemCountList[i];
             // Item lists and config lists are indexed together and must be at least as long as
             // m_SignItemList; days before m_SignDay show as signed.
-            m_SignItemList[i].InitSign(i, m_SignItemTitleList[i], items, i < m_SignDay);
+            m_SignItemList[i].InitSign(i, m_SignItemTitleList[i], config, i < m_SignDay);
         }
     }
 
@@ -201,45 +201,45 @@ public class UISignSkin : MonoBehaviour
         }
     }
 
-    private void LaunchLottery(SignConfigItem config, int again = 1)
+    private void LaunchLottery(SignConfigItem config, int multiplier = 1)
     {
         if (config.type == SignType.Gold)
         {
-            gameController.OnStar(config.value * again);
+            gameController.OnStar(config.value * multiplier);
             appController.SaveCoinCount();
         }
         else
         {
             print("DisposeWeapon");
-            // A weapon not owned yet is unlocked and pays only the doubled extra, so again 1 gives
-            // 0 and again 2 gives 90 for value 14 or 140 otherwise.
+            // A weapon not owned yet is unlocked and pays only the doubled extra, so multiplier 1
+            // gives 0 and multiplier 2 gives 90 for value 14 or 140 otherwise.
             if (appController.ballCompletions[config.value] == false)
             {
                 shopController.StartCoroutine(shopController.WaitThenUnlock(config.value));
                 gameObject.SetActive(false);
                 if (config.value == 14)
                 {
-                    gameController.OnStar(90 * (again - 1));
+                    gameController.OnStar(90 * (multiplier - 1));
                     appController.SaveCoinCount();
                 }
                 else
                 {
-                    gameController.OnStar(140 * (again - 1));
+                    gameController.OnStar(140 * (multiplier - 1));
                     appController.SaveCoinCount();
                 }
             }
             else
             {
                 // An owned weapon turns into coins: 90 for value 14 and 140 for others, multiplied
-                // by again.
+                // by the multiplier.
                 if (config.value == 14)
                 {
-                    gameController.OnStar(90 * again);
+                    gameController.OnStar(90 * multiplier);
                     appController.SaveCoinCount();
                 }
                 else
                 {
-                    gameController.OnStar(140 * again);
+                    gameController.OnStar(140 * multiplier);
                     appController.SaveCoinCount();
                 }
             }
@@ -281,12 +281,12 @@ public class UISignSkin : MonoBehaviour
             return;
         }
 
-        System.DateTime curTime1 = m_CurrentTime.AddSeconds(m_CurrentTS);
-        System.DateTime preTime1 = m_CurrentTime.AddSeconds(preTime);
+        System.DateTime curDateTime = m_CurrentTime.AddSeconds(m_CurrentTS);
+        System.DateTime preDateTime = m_CurrentTime.AddSeconds(preTime);
 
-        var value = (curTime1 - preTime1).TotalHours;
+        var hoursPassed = (curDateTime - preDateTime).TotalHours;
 
-        if (value >= 8)
+        if (hoursPassed >= 8)
         {
             m_SignBtn.interactable = true;
         }

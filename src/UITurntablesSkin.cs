@@ -129,8 +129,8 @@ public class UITurntablesSkin : MonoBehaviour
         // Order 3 with jitter 0 gives -(360 - 90) = -270. The integer jitter runs from -10 to 9.
         float endValue = -(360 + (GetTurntableOrderById(turntableId) - 1) * -45 + UnityEngine.Random.Range(-10, 10));
         // Ten extra full turns before stopping, e.g. -270 + 3600 = 3330 degrees.
-        Vector3 vector3 = new Vector3(0, 0, endValue + 360 * 10);
-        m_Container.DOBlendableLocalRotateBy(vector3, 2f, RotateMode.FastBeyond360).SetEase(Ease.InOutSine).OnComplete(() =>
+        Vector3 rotateBy = new Vector3(0, 0, endValue + 360 * 10);
+        m_Container.DOBlendableLocalRotateBy(rotateBy, 2f, RotateMode.FastBeyond360).SetEase(Ease.InOutSine).OnComplete(() =>
         {
             m_StartBtn.interactable = true;
             m_CloseBtn.interactable = true;
@@ -185,7 +185,7 @@ public class UITurntablesSkin : MonoBehaviour
     private int GetTurnTableIdByProbability()
     {
         // The integer draw is 1 to 99.
-        int probability = UnityEngine.Random.Range(1, 100);
+        int draw = UnityEngine.Random.Range(1, 100);
 
         // m_Count cycles 1 to 5, picking probability table m_Count - 1, so spin 6 uses the first
         // table again.
@@ -196,7 +196,7 @@ public class UITurntablesSkin : MonoBehaviour
         }
         List<TurntableConfig.ProbabilityItem> ProbabilityItemList = m_ProbabilityList[m_Count - 1].ProbabilityList;
 
-        int tempProbability = 0;
+        int cumulativeWeight = 0;
         for (int i = 0; i < ProbabilityItemList.Count; i++)
         {
             TurntableConfig.ProbabilityItem probabilityItem = ProbabilityItemList[i];
@@ -204,13 +204,13 @@ public class UITurntablesSkin : MonoBehaviour
             {
                 // Bands are cumulative: weights 30 and 20 cover 1-30 and 31-50. Zero weights are
                 // skipped.
-                if (probability > tempProbability && probability <= tempProbability + probabilityItem.Probability)
+                if (draw > cumulativeWeight && draw <= cumulativeWeight + probabilityItem.Probability)
                 {
                     return probabilityItem.Id;
                 }
                 else
                 {
-                    tempProbability = tempProbability + probabilityItem.Probability;
+                    cumulativeWeight = cumulativeWeight + probabilityItem.Probability;
                 }
             }
         }

@@ -16,9 +16,9 @@ public class TestFPX : MonoBehaviour
 
     GUIStyle style = new GUIStyle();
 
-    float count;
+    float fps;
 
-    List<int> countlist = new List<int>();
+    List<int> fpsSamples = new List<int>();
 
     public static int index = 3;
 
@@ -32,10 +32,10 @@ public class TestFPX : MonoBehaviour
         while (true)
         {
             // Instant rate from the last frame; for example a deltaTime of 0.02 shows 50.00.
-            count = 1 / Time.deltaTime;
-            label = string.Format("{0:N2}", count);
+            fps = 1 / Time.deltaTime;
+            label = string.Format("{0:N2}", fps);
             yield return new WaitForSeconds(0.2f);
-            countlist.Add((int)count);
+            fpsSamples.Add((int)fps);
         }
     }
 
@@ -48,25 +48,25 @@ public class TestFPX : MonoBehaviour
 
     public void SetQuality()
     {
-        int num = 0;//帧数低于45的次数
-        for (int i = 0; i < countlist.Count; i++)
+        int slowSamples = 0;//帧数低于45的次数
+        for (int i = 0; i < fpsSamples.Count; i++)
         {
-            if (countlist[i] < 45)
+            if (fpsSamples[i] < 45)
             {
-                num++;
+                slowSamples++;
             }
         }
         // More than 30 samples under 45 fps, about 6 seconds in total, lowers the shared quality
         // index by one and never below 1. The samples are then cleared, so the next step down
         // needs new slow ones.
-        if (num > 30)
+        if (slowSamples > 30)
         {
             if (index > 1)
             {
                 index--;
             }
             SetPlayerQuality(index);
-            countlist.Clear();
+            fpsSamples.Clear();
         }
     }
 

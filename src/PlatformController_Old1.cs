@@ -60,10 +60,10 @@ public class PlatformController_Old1 : MonoBehaviour {
 		int redSectorCount = 0;
 		int platformPartsLength = transform.childCount;
 		for(int i = 0; i < platformPartsLength; i++) {
-			string platformParts = transform.GetChild(i).tag;
-			if(platformParts == "red") {
+			string platformPartsTag = transform.GetChild(i).tag;
+			if(platformPartsTag == "red") {
 				redSectorCount++;				
-			} else if(platformParts == "platform") {
+			} else if(platformPartsTag == "platform") {
 				graySectorCount++;
 			}
 		}

@@ -75,8 +75,8 @@ public class ProgressController_Old : MonoBehaviour
   public void SetProgressPerc(float perc)
   {
     // Truncates to a whole slider step: maxValue 10 and perc 0.57 give 5.
-    int abovePerc = (int)(slider.maxValue * perc);
-    slider.value = abovePerc;
+    int wholeStep = (int)(slider.maxValue * perc);
+    slider.value = wholeStep;
   }
 
   public void ShowLevelComplete(Color nextLevelColor)

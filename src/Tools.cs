@@ -25,10 +25,10 @@ public static class Tools
 		switch (flavor)
 		{
 		case Flavor.SIN:
-			perc = Mathf.Sin(perc * 3.14159274f * 0.5f);
+			perc = Mathf.Sin(perc * Mathf.PI * 0.5f);
 			break;
 		case Flavor.COS:
-			perc = 1f - Mathf.Cos(perc * 3.14159274f * 0.5f);
+			perc = 1f - Mathf.Cos(perc * Mathf.PI * 0.5f);
 			break;
 		case Flavor.QUAD:
 			perc *= perc;
@@ -45,7 +45,7 @@ public static class Tools
 		case Flavor.DAMP:
 			// Decaying wobble that does not end at 1; at 0 it is 0 and it oscillates with a 0.4
 			// period.
-			perc = 0.6f / (perc - 4.2f) * Mathf.Sin(6.28318548f * perc / 0.4f);
+			perc = 0.6f / (perc - 4.2f) * Mathf.Sin(Mathf.PI * 2f * perc / 0.4f);
 			break;
 		case Flavor.CUBE_UP:
 			// Ease-out cubic: 0.5 gives 0.875.

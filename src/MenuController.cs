@@ -422,7 +422,7 @@ public class MenuController : MonoBehaviour
     /// Ends the after-round screen. The three entry points differ only in the flags: tap to
     /// continue, countdown timeout, or a direct call with a coin multiplier.
     /// </summary>
-    IEnumerator OnReviveExpiration(bool tapped, bool timeOut, int isDouble = 1)
+    IEnumerator OnReviveExpiration(bool tapped, bool timeOut, int coinMultiplier = 1)
     {
         Debug.LogError("OnReviveExpiration");
 
@@ -440,7 +440,7 @@ public class MenuController : MonoBehaviour
             Debug.Log(currentScore);
             // Integer division drops the remainder before the multiplier applies. For example, a
             // score of 250 gives 2 coins, or 4 when doubled, and any score under 100 gives 0.
-            gameController.OnStar((currentScore / 100) * isDouble);
+            gameController.OnStar((currentScore / 100) * coinMultiplier);
             appController.SaveCoinCount();
             // Granted once: a later round's death would otherwise pay this level's coins again.
             IsGetGold = false;

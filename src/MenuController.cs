@@ -835,8 +835,8 @@ public class MenuController : MonoBehaviour
         while (time < dur)
         {
             time += Time.deltaTime;
-            float juiceIndex = Tools.Juice(time / dur, Tools.Flavor.LINEAR); 
-            progressValue = Mathf.Lerp(startPerc, toPerc, juiceIndex);
+            float easedFraction = Tools.Juice(time / dur, Tools.Flavor.LINEAR); 
+            progressValue = Mathf.Lerp(startPerc, toPerc, easedFraction);
             SetSliderPos(progressValue, lockstep);
             yield return new WaitForEndOfFrame();
         }

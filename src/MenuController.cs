@@ -797,7 +797,7 @@ public class MenuController : MonoBehaviour
         }
         else
         {
-            radialCircleGreenImage.fillAmount = (float)progressLevel / 4f;
+            radialCircleGreenImage.fillAmount = progressLevel / 4f;
             string text = "" + progressLevel;
             // The pop animation plays only when the number actually changes, not on every refresh.
             if (!radialCircleText.text.Equals(text))
@@ -975,7 +975,7 @@ public class MenuController : MonoBehaviour
         levelFailText.gameObject.SetActive(true);
         
         // The diamond count shown is score / 10 with integer truncation, for example 57 gives 5.
-        coinText.text = "钻石: " + ((int)(score/10));
+        coinText.text = "钻石: " + (score/10);
 
         yield return new WaitForSeconds(0.3f);
 

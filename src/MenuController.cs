@@ -1688,10 +1688,10 @@ public class MenuController : MonoBehaviour
 
         // The tube colour pair cycles every 7 levels. Levels 1 and 8 both give 0 and 1. At level 0
         // the C# remainder is -1, which matches no case, so both colours stay 0.
-        int currentLevel = (appController.leveledChallengeNumber - 1) % 7;
+        int levelInCycle = (appController.leveledChallengeNumber - 1) % 7;
         int evenTubeColor = 0;
         int oddTubeColor = 0;
-        switch (currentLevel) {
+        switch (levelInCycle) {
             case 0:
                 evenTubeColor = 0;
                 oddTubeColor = 1;

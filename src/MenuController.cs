@@ -1012,16 +1012,16 @@ public class MenuController : MonoBehaviour
         restartText.SetActive(false);
         restartButtonObject.GetComponent<Image>().raycastTarget = false;
         continueTextAnim.gameObject.SetActive(false);
-        float _time = 0;
+        float tapDelay = 0;
         if (GameDatas.UseAd == "1")
         {
-            _time = 1.5f;
+            tapDelay = 1.5f;
         }
         else
         {
-            _time = 0;
+            tapDelay = 0;
         }
-        yield return new WaitForSeconds(_time);
+        yield return new WaitForSeconds(tapDelay);
         restartButtonObject.GetComponent<Image>().raycastTarget = true;
 
         continueTextAnim.gameObject.SetActive(true);
@@ -1831,16 +1831,16 @@ public class MenuController : MonoBehaviour
         restartText.SetActive(true);
         restartButtonObject.GetComponent<Image>().raycastTarget = false;
         continueTextAnim.gameObject.SetActive(false);
-        float _time = 0;
+        float tapDelay = 0;
         if(GameDatas.UseAd == "1")
         {
-            _time = 1.5f;
+            tapDelay = 1.5f;
         }
         else
         {
-            _time = 0;
+            tapDelay = 0;
         }
-        yield return new WaitForSeconds(_time);
+        yield return new WaitForSeconds(tapDelay);
         restartButtonObject.GetComponent<Image>().raycastTarget = true;
 
         continueTextAnim.gameObject.SetActive(true);

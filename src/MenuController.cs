@@ -1883,50 +1883,49 @@ public class MenuController : MonoBehaviour
     /// the left and 1 on the right.
     /// </summary>
     public void ShowFruitJuice(int index) {
-        GameObject go = Instantiate(JuiceGo, FruitContainer);
+        GameObject leftJuice = Instantiate(JuiceGo, FruitContainer);
 
-        GameObject go2 = Instantiate(JuiceGo, FruitContainer);
-        go.transform.localPosition = GetJuiceRandomPos1();
-        go2.transform.localPosition = GetJuiceRandomPos2();
+        GameObject rightJuice = Instantiate(JuiceGo, FruitContainer);
+        leftJuice.transform.localPosition = GetLeftJuiceRandomPos();
+        rightJuice.transform.localPosition = GetRightJuiceRandomPos();
 
-        go.GetComponent<Juice>().SetColor(index, 0);
-        go2.GetComponent<Juice>().SetColor(index,1);
+        leftJuice.GetComponent<Juice>().SetColor(index, 0);
+        rightJuice.GetComponent<Juice>().SetColor(index,1);
     }
 
     /// <summary>
     /// The x comes from the first left marker and the y is random between the two left markers'
     /// heights.
     /// </summary>
-    Vector3 GetJuiceRandomPos1()
+    Vector3 GetLeftJuiceRandomPos()
     {
-        Vector3 pos1 = LeftContainer1.localPosition;
-        Vector3 pos2 = LeftContainer2.localPosition;
+        Vector3 left1 = LeftContainer1.localPosition;
+        Vector3 left2 = LeftContainer2.localPosition;
 
-        Vector3 pos3 = RightContainer1.localPosition;
-        Vector3 pos4 = RightContainer2.localPosition;
+        Vector3 right1 = RightContainer1.localPosition;
+        Vector3 right2 = RightContainer2.localPosition;
 
         
-        float _y = UnityEngine.Random.Range(pos1.y, pos2.y);
+        float _y = UnityEngine.Random.Range(left1.y, left2.y);
 
-        return new Vector3(pos1.x, _y, 0);
+        return new Vector3(left1.x, _y, 0);
     }
 
     /// <summary>
     /// The x comes from the first right marker, while the y still uses the left markers' height
     /// range.
     /// </summary>
-    Vector3 GetJuiceRandomPos2()
+    Vector3 GetRightJuiceRandomPos()
     {
-        Vector3 pos1 = LeftContainer1.localPosition;
-        Vector3 pos2 = LeftContainer2.localPosition;
+        Vector3 left1 = LeftContainer1.localPosition;
+        Vector3 left2 = LeftContainer2.localPosition;
 
-        Vector3 pos3 = RightContainer1.localPosition;
-        Vector3 pos4 = RightContainer2.localPosition;
+        Vector3 right1 = RightContainer1.localPosition;
+        Vector3 right2 = RightContainer2.localPosition;
         
-        float length = 0.5f;
         float _x = UnityEngine.Random.Range(0, 1f);
-        float _y = UnityEngine.Random.Range(pos1.y, pos2.y);
-        return new Vector3(pos3.x, _y, 0);
+        float _y = UnityEngine.Random.Range(left1.y, left2.y);
+        return new Vector3(right1.x, _y, 0);
     }
 
     #region skillParticle

@@ -375,8 +375,8 @@ public class GameController : MonoBehaviour
         }
         spawnedPlatforms.Clear();
         platformsToRemove.Clear();
-		int count2 = spawnedTubes.Count;
-		for (int j = 0; j < count2; j++)
+		int count = spawnedTubes.Count;
+		for (int j = 0; j < count; j++)
 		{
 			spawnedTubes[j].Recycle();
 		}
@@ -400,8 +400,8 @@ public class GameController : MonoBehaviour
         // overrides what it names. Everything else keeps the defaults set just above or values
         // left over from an earlier restart. Case 0 rewrites shooterInterval and the speed fields
         // for good, so later restarts inherit them.
-        int num = challengesController.GetCurrentLevel() + 1;
-        switch (num)
+        int levelKey = challengesController.GetCurrentLevel() + 1;
+        switch (levelKey)
         {
             case 0:
                 shooterInterval = 20;
@@ -574,14 +574,14 @@ public class GameController : MonoBehaviour
         player.SetJumpDuration(currentPlatformSpeed);
         SetPoleRotation(0f);
         deltaRotation = Vector3.zero;
-        bool value = false;
+        bool showsUnlock = false;
         if (!withLevel)
         {
-            value = CheckForUnlock(cameFromLevel);
+            showsUnlock = CheckForUnlock(cameFromLevel);
         }
         roundActive = false;
         revivedOnce = false;
-        if (!value && !cameFromLevel)
+        if (!showsUnlock && !cameFromLevel)
         {
             StartCoroutine(WaitThenEnableInput());
         }
@@ -722,12 +722,12 @@ public class GameController : MonoBehaviour
         menuController.FrostToLevel();
         // Three levels share each colour order. From level 45 up, index 15 is always used, so
         // challengeOrderStrings needs at least 16 entries.
-        int num = levelIndex / 3;
-        if (num > 15)
+        int orderIndex = levelIndex / 3;
+        if (orderIndex > 15)
         {
-            num = 15;
+            orderIndex = 15;
         }
-        string orderString = challengeOrderStrings[num];
+        string orderString = challengeOrderStrings[orderIndex];
         _Restart(true, orderString, false, false, false);
     }
 
@@ -794,16 +794,16 @@ public class GameController : MonoBehaviour
         }
         // Tubes scroll only during an active, unfrozen round. While the tutorial is on, they also
         // wait for tutorialMoving.
-        bool flag = (tutorialActive && tutorialMoving) || !tutorialActive;
-        if ((roundActive && !gameplayFrozen) && flag)
+        bool tutorialAllowsScroll = (tutorialActive && tutorialMoving) || !tutorialActive;
+        if ((roundActive && !gameplayFrozen) && tutorialAllowsScroll)
         {
             if (!isGamePlay)
             {
                 isGamePlay = true;
                 OnGamePlayStatusChanged();
             }
-            int count2 = spawnedTubes.Count;
-            for (int j = 0; j < count2; j++)
+            int tubeTotal = spawnedTubes.Count;
+            for (int j = 0; j < tubeTotal; j++)
             {
                 // Guards against the list shrinking mid-loop.
                 if (j < spawnedTubes.Count && !(spawnedTubes[j] == null))
@@ -818,23 +818,23 @@ public class GameController : MonoBehaviour
             }
             // Tubes are kept in z order. Those behind -30 are recycled, and the same number are
             // appended at the far end, keeping the tube count fixed.
-            float num = -30f;
+            float recycleZ = -30f;
             for (int k = 0; k < spawnedTubes.Count; k++)
             {
-                if (spawnedTubes[k].transform.position.z >= num)
+                if (spawnedTubes[k].transform.position.z >= recycleZ)
                 {
                     break;
                 }
                 tubesToRemove.Add(spawnedTubes[k]);
             }
-            int count3 = tubesToRemove.Count;
-            for (int l = 0; l < count3; l++)
+            int removedCount = tubesToRemove.Count;
+            for (int l = 0; l < removedCount; l++)
             {
                 tubesToRemove[l].Recycle();
                 spawnedTubes.Remove(tubesToRemove[l]);
             }
             tubesToRemove.Clear();
-            for (int m = 0; m < count3; m++)
+            for (int m = 0; m < removedCount; m++)
             {
                 SpawnNextTube();
             }
@@ -887,8 +887,8 @@ public class GameController : MonoBehaviour
             backgroundSprite.sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), Vector2.one * 0.5f);
             // Scales the sprite to a fixed world height. A 2048 px tall texture gets a scale of
             // about 8.2.
-            float num = 16800f / tex.height;
-            backgroundSprite.transform.localScale = new Vector3(num, num, 1f);
+            float scale = 16800f / tex.height;
+            backgroundSprite.transform.localScale = new Vector3(scale, scale, 1f);
             backgroundSprite.color = Color.white;
         }
     }
@@ -1722,8 +1722,8 @@ public class GameController : MonoBehaviour
         lastChallengeCount = appController.leveledChallengeNumber;
         lastHighScore = appController.bestScore;
         prefabs = new Dictionary<string, GameObject>();
-        int num = _prefabs.Length;
-        for (int i = 0; i < num; i++)
+        int prefabCount = _prefabs.Length;
+        for (int i = 0; i < prefabCount; i++)
         {
             prefabs.Add(_prefabs[i].name, _prefabs[i]);
         }

@@ -1101,30 +1101,30 @@ public class GameController : MonoBehaviour
         float stopScale = growAnimOriginScale + (platformHeightIndex + 1) * growAnimDeltaScale;
         float overshoot = 1.2f;
         float overshootStep1Dur = 0.2f;
-        float time2 = 0f;
-        while (time2 < overshootStep1Dur)
+        float time = 0f;
+        while (time < overshootStep1Dur)
         {
-            time2 += Time.deltaTime;
-            float t = Tools.Juice(time2 / overshootStep1Dur, Tools.Flavor.COS);
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / overshootStep1Dur, Tools.Flavor.COS);
             float vScale = Mathf.Lerp(startScale, stopScale * overshoot, t);
-            int count5 = spawnedPlatforms.Count;
-            for (int j = 0; j < count5; j++)
+            int platCount = spawnedPlatforms.Count;
+            for (int j = 0; j < platCount; j++)
             {
                 spawnedPlatforms[j].SetVerticalScale(vScale);
             }
             yield return new WaitForEndOfFrame();
         }
         float overshootStep2Dur = 0.1f;
-        time2 = 0f;
-        while (time2 < overshootStep2Dur)
+        time = 0f;
+        while (time < overshootStep2Dur)
         {
-            time2 += Time.deltaTime;
-            float t2 = Tools.Juice(time2 / overshootStep2Dur, Tools.Flavor.SIN);
-            float vScale2 = Mathf.Lerp(stopScale * overshoot, stopScale, t2);
-            int count6 = spawnedPlatforms.Count;
-            for (int k = 0; k < count6; k++)
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / overshootStep2Dur, Tools.Flavor.SIN);
+            float vScale = Mathf.Lerp(stopScale * overshoot, stopScale, t);
+            int platCount = spawnedPlatforms.Count;
+            for (int k = 0; k < platCount; k++)
             {
-                spawnedPlatforms[k].SetVerticalScale(vScale2);
+                spawnedPlatforms[k].SetVerticalScale(vScale);
             }
             yield return new WaitForEndOfFrame();
         }
@@ -1140,22 +1140,22 @@ public class GameController : MonoBehaviour
         // therefore already use the base height.
         platformHeightIndex = 0;
         float overshootStep1Dur = 0.3f;
-        float time2 = 0f;
-        while (time2 < overshootStep1Dur)
+        float time = 0f;
+        while (time < overshootStep1Dur)
         {
-            time2 += Time.deltaTime;
-            float t = Tools.Juice(time2 / overshootStep1Dur, Tools.Flavor.SMOOTH);
+            time += Time.deltaTime;
+            float t = Tools.Juice(time / overshootStep1Dur, Tools.Flavor.SMOOTH);
             float vScale = Mathf.Lerp(startScale, stopScale, t);
-            int count4 = spawnedPlatforms.Count;
-            for (int j = 0; j < count4; j++)
+            int count = spawnedPlatforms.Count;
+            for (int j = 0; j < count; j++)
             {
                 spawnedPlatforms[j].SetVerticalScale(vScale);
             }
             yield return new WaitForEndOfFrame();
         }
         // Sets the exact end scale, since the last timed frame may stop short of t = 1.
-        int count5 = spawnedPlatforms.Count;
-        for (int i = 0; i < count5; i++)
+        int platCount = spawnedPlatforms.Count;
+        for (int i = 0; i < platCount; i++)
         {
             spawnedPlatforms[i].SetVerticalScale(stopScale);
         }
@@ -2428,8 +2428,8 @@ public class GameController : MonoBehaviour
             }
             platformsToRemove.Add(spawnedPlatforms[l]);
         }
-        int count5 = platformsToRemove.Count;
-        for (int j = 0; j < count5; j++)
+        int removedCount = platformsToRemove.Count;
+        for (int j = 0; j < removedCount; j++)
         {
             platformsToRemove[j]._Recycle();
             spawnedPlatforms.Remove(platformsToRemove[j]);

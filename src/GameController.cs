@@ -1247,176 +1247,176 @@ public class GameController : MonoBehaviour
             return false;
         }
         score += delta;
-        bool flag = score > appController.bestScore;
+        bool isNewBest = score > appController.bestScore;
         int currentLevel = challengesController.GetCurrentLevel();
-        int num = -1;
-        int num2 = score;
-        bool flag2 = false;
-        bool flag3 = false;
+        int target = -1;
+        int measure = score;
+        bool countsShooterHits = false;
+        bool countsPlatforms = false;
         // In leveling mode outside a challenge, the target is DefaultLCount and progress counts
         // landed platforms rather than score.
         if (appController.LEVELING_ENABLED && currentLevel == -1)
         {
-            num = appController.DefaultLCount;
-            num2 = (int)platformCount;
-            flag3 = true;
+            target = appController.DefaultLCount;
+            measure = (int)platformCount;
+            countsPlatforms = true;
         }
         switch (currentLevel)
         {
             case 0:
-                num = 10;
+                target = 10;
                 break;
             case 1:
-                num = 5;
+                target = 5;
                 break;
             case 2:
-                num = 50;
+                target = 50;
                 break;
             case 3:
-                num = 10;
+                target = 10;
                 break;
             case 4:
-                num = 2;
+                target = 2;
                 break;
             case 5:
-                num = 15;
+                target = 15;
                 break;
             case 6:
-                num = 18;
+                target = 18;
                 break;
             case 7:
-                num = 100;
+                target = 100;
                 break;
             case 8:
-                num = 4;
+                target = 4;
                 break;
             case 9:
-                num = 40;
+                target = 40;
                 break;
             case 10:
-                num = 15;
+                target = 15;
                 break;
             case 11:
-                num = 150;
+                target = 150;
                 break;
             case 12:
-                num = 60;
+                target = 60;
                 break;
             case 13:
-                num = 100;
+                target = 100;
                 break;
             case 14:
-                num = 15;
+                target = 15;
                 break;
             case 15:
-                num = 15;
+                target = 15;
                 break;
             case 16:
-                num = 200;
+                target = 200;
                 break;
             case 17:
-                num = 20;
+                target = 20;
                 break;
             case 18:
-                num = 50;
+                target = 50;
                 break;
             case 19:
-                num = 20;
+                target = 20;
                 break;
             case 20:
-                num = 45;
+                target = 45;
                 break;
             case 21:
-                num = 50;
+                target = 50;
                 break;
             case 22:
-                num = 8;
+                target = 8;
                 break;
             case 23:
-                num = 60;
+                target = 60;
                 break;
             case 24:
-                num = 25;
+                target = 25;
                 break;
             case 25:
-                num = 30;
+                target = 30;
                 break;
             case 26:
-                num = 50;
+                target = 50;
                 break;
             case 27:
-                num = 7;
+                target = 7;
                 break;
             case 28:
-                num = 30;
+                target = 30;
                 break;
             case 29:
-                num = 300;
+                target = 300;
                 break;
             case 30:
-                num = 4;
+                target = 4;
                 break;
             case 31:
-                num = 20;
+                target = 20;
                 break;
             case 32:
-                num = 100;
+                target = 100;
                 break;
             case 33:
-                num = 40;
+                target = 40;
                 break;
             case 34:
-                num = 4;
+                target = 4;
                 break;
             case 35:
-                num = 20;
+                target = 20;
                 break;
             case 36:
-                num = 10;
+                target = 10;
                 break;
             case 37:
-                num = 25;
+                target = 25;
                 break;
             case 38:
-                num = 50;
+                target = 50;
                 break;
             case 39:
-                num = 4;
+                target = 4;
                 break;
             case 40:
-                num = 50;
+                target = 50;
                 break;
             case 41:
-                num = 50;
+                target = 50;
                 break;
             case 42:
-                num = 100;
+                target = 100;
                 break;
             case 43:
-                num = 51;
+                target = 51;
                 break;
             case 44:
-                num = 300;
+                target = 300;
                 break;
             case 45:
-                num = 6;
+                target = 6;
                 break;
             case 46:
-                num = 400;
+                target = 400;
                 break;
             case 47:
-                num = 10;
+                target = 10;
                 break;
             case 48:
-                num = 8;
+                target = 8;
                 break;
             case 49:
-                num = 500;
+                target = 500;
                 break;
         }
         // Picks what each challenge measures: landed platforms, score, dot hits, or shooter hits.
-        // Only the platform-counting groups set flag3. For those, reaching the target finishes the
-        // challenge on this same call.
+        // Only the platform-counting groups set countsPlatforms. For those, reaching the target
+        // finishes the challenge on this same call.
         switch (currentLevel)
         {
             case 0:
@@ -1432,8 +1432,8 @@ public class GameController : MonoBehaviour
             case 40:
             case 41:
             case 43:
-                num2 = (int)platformCount;
-                flag3 = true;
+                measure = (int)platformCount;
+                countsPlatforms = true;
                 break;
             case 1:
             case 10:
@@ -1445,8 +1445,8 @@ public class GameController : MonoBehaviour
             case 28:
             case 37:
             case 47:
-                num2 = (int)platformCount;
-                flag3 = true;
+                measure = (int)platformCount;
+                countsPlatforms = true;
                 break;
             case 2:
             case 7:
@@ -1460,7 +1460,7 @@ public class GameController : MonoBehaviour
             case 44:
             case 46:
             case 49:
-                num2 = score;
+                measure = score;
                 break;
             case 3:
             case 5:
@@ -1469,7 +1469,7 @@ public class GameController : MonoBehaviour
             case 31:
             case 35:
             case 36:
-                num2 = (int)dotHitCount;
+                measure = (int)dotHitCount;
                 break;
             case 4:
             case 8:
@@ -1479,33 +1479,33 @@ public class GameController : MonoBehaviour
             case 39:
             case 45:
             case 48:
-                num2 = (int)shooterHitCount;
-                flag2 = true;
+                measure = (int)shooterHitCount;
+                countsShooterHits = true;
                 break;
         }
         if (challengesController.GetChallengeActive())
         {
-            completionPercentage = (int)((float)num2 / (float)num);
+            completionPercentage = (int)((float)measure / (float)target);
         }
-        // -1 tells the menu not to show a shooter count. Only shooter-hit challenges (flag2) pass
-        // the real count.
-        int shooterCount = (!flag2) ? (-1) : ((int)shooterHitCount);
+        // -1 tells the menu not to show a shooter count. Only shooter-hit challenges
+        // (countsShooterHits) pass the real count.
+        int shooterHits = (!countsShooterHits) ? (-1) : ((int)shooterHitCount);
         // Outside challenges the raw measure is shown. Inside a challenge the display is capped at
         // the target, e.g. 12 of 10 shows as 10. Leveling mode always shows the plain score.
-        int scoreVar = (currentLevel == -1) ? num2 : Mathf.Min(num2, num);
+        int shownScore = (currentLevel == -1) ? measure : Mathf.Min(measure, target);
         if (appController.LEVELING_ENABLED)
         {
-            scoreVar = score;
+            shownScore = score;
         }
-        menuController.UpdateScore(scoreVar, flag, shooterCount);
-        // Without flag3, finishing depends on completed, which is only set further down once the
-        // measure has reached num. So the challenge finishes on the next AddToScore after the
-        // target is hit. For example, with a target of 10 dots, the call that sees the 10th dot
-        // sets completed, and the following call finishes.
-        bool flag4 = (!flag3) ? completed : (num2 >= num);
-        // num stays -1 when no target applies, so a free round with leveling off can never finish
-        // here.
-        if (num != -1 && flag4)
+        menuController.UpdateScore(shownScore, isNewBest, shooterHits);
+        // Without countsPlatforms, finishing depends on completed, which is only set further down
+        // once the measure has reached the target. So the challenge finishes on the next AddToScore
+        // after the target is hit. For example, with a target of 10 dots, the call that sees the
+        // 10th dot sets completed, and the following call finishes.
+        bool shouldFinish = (!countsPlatforms) ? completed : (measure >= target);
+        // target stays -1 when no target applies, so a free round with leveling off can never
+        // finish here.
+        if (target != -1 && shouldFinish)
         {
             // Completion also bumps totalDeathCount and clears lostPreviousRound, so in leveling
             // mode the next _Restart keeps the score.
@@ -1520,7 +1520,7 @@ public class GameController : MonoBehaviour
             challengesController.UpdatePanel();
             return true;
         }
-        if (num2 >= num)
+        if (measure >= target)
         {
             completed = true;
         }

@@ -1053,8 +1053,8 @@ public class GameController : MonoBehaviour
         // A revive is offered only if none has been used this round, a rewarded ad is available,
         // and either a challenge is active or more than the threshold number of platforms were
         // landed.
-        bool flag = !challengesController.GetChallengeActive() && !(platformCount > appController.revivePlatfromThreshHold);
-        if (revivedOnce || flag || !AdController.Instance.isRewardedAvailable() || revivedOnce)
+        bool tooFewPlatforms = !challengesController.GetChallengeActive() && !(platformCount > appController.revivePlatfromThreshHold);
+        if (revivedOnce || tooFewPlatforms || !AdController.Instance.isRewardedAvailable() || revivedOnce)
         {
             yield return new WaitForSeconds(0.1f);
             menuController.ImmediateEndRound();
@@ -1641,33 +1641,22 @@ public class GameController : MonoBehaviour
             {
                 float from = 5f;
                 float to = 7f;
-                float t = (float)appController.leveledChallengeNumber / 10f;
+                float t = appController.leveledChallengeNumber / 10f;
                 return Mathf.Lerp(from, to, t);
             }
             if (appController.leveledChallengeNumber > 10 && appController.leveledChallengeNumber <= 31)
             {
-                float from2 = 4f;
-                float to2 = 5f;
-                float f = appController.leveledChallengeNumber;
-                float f2 = 10f;
-                float f3 = 31f;
-                float f4 = f - f2;
-                float f5 = f3 - f2;
-                float t2 = f4 / f5;
-                return Mathf.Lerp(from2, to2, t2);
+                float from = 4f;
+                float to = 5f;
+                float t = (appController.leveledChallengeNumber - 10f) / (31f - 10f);
+                return Mathf.Lerp(from, to, t);
             }
             if (appController.leveledChallengeNumber > 31 && appController.leveledChallengeNumber <= 50)
             {
-                float from3 = 3f;
-                float to3 = 4f;
-                float f6 = appController.leveledChallengeNumber;
-                float f7 = 31f;
-                float f8 = 50f;
-                float f9 = f6;
-                float f10 = f7;
-                float f11 = f8 - f7;
-                float f12 = (f9 - f10) / f11;
-                return Mathf.Lerp(from3, to3, f12);
+                float from = 3f;
+                float to = 4f;
+                float t = (appController.leveledChallengeNumber - 31f) / (50f - 31f);
+                return Mathf.Lerp(from, to, t);
             }
             return 7f;
         }
@@ -1688,29 +1677,22 @@ public class GameController : MonoBehaviour
             {
                 float from = 15f;
                 float to = 25f;
-                float t = (float)appController.leveledChallengeNumber / 10f;
+                float t = appController.leveledChallengeNumber / 10f;
                 return Mathf.Lerp(from, to, t);
             }
             if (appController.leveledChallengeNumber > 10 && appController.leveledChallengeNumber <= 31)
             {
-                float from2 = 25f;
-                float to2 = 30f;
-                float f = appController.leveledChallengeNumber;
-                float f2 = 10f;
-                float f3 = 31f;
-                float f4 = f - f2;
-                float f5 = f3 - f2;
-                float t2 = f4 / f5;
-                return Mathf.Lerp(from2, to2, t2);
+                float from = 25f;
+                float to = 30f;
+                float t = (appController.leveledChallengeNumber - 10f) / (31f - 10f);
+                return Mathf.Lerp(from, to, t);
             }
             if (appController.leveledChallengeNumber > 31 && appController.leveledChallengeNumber <= 50)
             {
-                float from3 = 20f;
-                float to3 = 23f;
-                float f6 = appController.leveledChallengeNumber - 31;
-                float f7 = 19f;
-                float t3 = f6 / f7;
-                return Mathf.Lerp(from3, to3, t3);
+                float from = 20f;
+                float to = 23f;
+                float t = (appController.leveledChallengeNumber - 31) / 19f;
+                return Mathf.Lerp(from, to, t);
             }
             return 23f;
         }

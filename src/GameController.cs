@@ -1943,19 +1943,19 @@ public class GameController : MonoBehaviour
                 // list, so the first revived platforms are nearly straight. The chain restarts
                 // from 270.
                 float curAngleRange = Mathf.Lerp(startAngle, currentAngleRange, (float)i / (float)count);
-                float num = (float)(-curAngleRange) * 0.5f + Random.value * curAngleRange;
-                float num2 = lastPlatformAngle + num;
-                lastPlatformAngle = num2;
-                PlatformController pc2 = spawnedPlatforms[i];
-                pc2.MakeStatic();
-                StartCoroutine(RotatePlatformTo(pc2, num2, i));
+                float offset = -curAngleRange * 0.5f + Random.value * curAngleRange;
+                float angle = lastPlatformAngle + offset;
+                lastPlatformAngle = angle;
+                PlatformController pc = spawnedPlatforms[i];
+                pc.MakeStatic();
+                StartCoroutine(RotatePlatformTo(pc, angle, i));
             }
             else
             {
-                float num3 = spawnedPlatforms[i].GetAngle() - deltaAngle;
-                lastPlatformAngle = num3;
-                PlatformController pc3 = spawnedPlatforms[i];
-                StartCoroutine(RotatePlatformTo(pc3, num3 + 360f, i));
+                float angle = spawnedPlatforms[i].GetAngle() - deltaAngle;
+                lastPlatformAngle = angle;
+                PlatformController pc = spawnedPlatforms[i];
+                StartCoroutine(RotatePlatformTo(pc, angle + 360f, i));
             }
         }
         // platformCount rises by one here as well as on landings.
@@ -1996,13 +1996,13 @@ public class GameController : MonoBehaviour
             }
             platformAngleRangeCounter = platformAngleRangeCount;
         }
-        bool flag = false;
+        bool hasShooter = false;
         shooterCounter--;
         // When the countdown reaches zero this platform gets a shooter. The countdown then reloads
         // with the interval plus up to 9, unless the level below fixes it.
         if (shooterCounter <= 0)
         {
-            flag = true;
+            hasShooter = true;
             shooterCounter = shooterInterval + Random.Range(0, 10);
             if (currentLevel == 8)
             {
@@ -2034,19 +2034,19 @@ public class GameController : MonoBehaviour
         starCounter--;
         if (starCounter <= 0)
         {
-            if (!flag)
+            if (!hasShooter)
             {
                 starCounter = 1 + Random.Range(0, 20);
             }
         }
-        bool flag2 = false;
-        bool flag3 = false;
+        bool hasStar = false;
+        bool hasSpot = false;
         spotCounter--;
         // A spot is never placed on a shooter platform. After a spot, 70% of the time the next one
         // comes right after, otherwise within 1 to 15 platforms.
-        if (spotCounter <= 0 && !flag && !flag2)
+        if (spotCounter <= 0 && !hasShooter && !hasStar)
         {
-            flag3 = true;
+            hasSpot = true;
             if (Random.value < 0.7f)
             {
                 spotCounter = 1 + Random.Range(0, 1);
@@ -2060,7 +2060,7 @@ public class GameController : MonoBehaviour
         // still add them, but it does not list these levels.
         if (currentLevel == 21 || currentLevel == 42)
         {
-            flag3 = false;
+            hasSpot = false;
         }
        
         
@@ -2070,7 +2070,7 @@ public class GameController : MonoBehaviour
 		{
 			if (platformsSpawnedThisLevel > 0)
 			{
-				flag3 = true;
+				hasSpot = true;
 			}
 		}        
         
@@ -2136,49 +2136,48 @@ public class GameController : MonoBehaviour
         // These overrides decide movement from other features. Level 36 moves every spot platform,
         // level 48 moves exactly the shooter platforms, and level 49 moves spot platforms in
         // addition to the countdown.
-        if (currentLevel == 36 && flag3)
+        if (currentLevel == 36 && hasSpot)
         {
             isMoving = true;
         }
         else if (currentLevel == 48)
         {
-            isMoving = flag;
+            isMoving = hasShooter;
         }
-        else if (currentLevel == 49 && flag3)
+        else if (currentLevel == 49 && hasSpot)
         {
             isMoving = true;
         }
-        PlatformController component = prefabs[prefabName].Spawn(poleRotator, Vector3.zero).GetComponent<PlatformController>();
-        float num = currentAngleRange;
+        PlatformController platform = prefabs[prefabName].Spawn(poleRotator, Vector3.zero).GetComponent<PlatformController>();
         // The random offset is uniform in [-range/2, +range/2]. With a range of 20, each platform
         // turns between -10° and +10° from the previous one.
-        float num2 = (float)(-num) * 0.5f + Random.value * num;
-        float num3 = lastPlatformAngle + num2;
+        float offset = -currentAngleRange * 0.5f + Random.value * currentAngleRange;
+        float angle = lastPlatformAngle + offset;
         // The first platform of a level always sits at 270 so the ball starts straight on it.
         if (platformsSpawnedThisLevel == 0)
         {
-            num3 = 270f;
+            angle = 270f;
         }
         if (appController.leveledChallengeNumber == 0)
         {
             if (platformsSpawnedThisLevel < 2)
             {
-                num3 = 270f;
+                angle = 270f;
             }
             else
             {
-                float num4 = 40f;
-                float num5 = 270f;
-                int num6 = platformsSpawnedThisLevel;
-                if (num6 >= 2 && num6 <= 20)
+                float amplitude = 40f;
+                float baseAngle = 270f;
+                int index = platformsSpawnedThisLevel;
+                if (index >= 2 && index <= 20)
                 {
-                    num6 = 20;
+                    index = 20;
                 }
                 // Tutorial angles: platforms 0 and 1 sit at 270. For indices 2 to 20 the index is
                 // forced to 20, giving sin(π/4·18) = 1, so the angle is 310. Past 20 the angle
                 // walks in 45° steps. For example, index 21 gives sin(π/4·19) ≈ 0.707, so about
                 // 298.3.
-                num3 = num5 + Mathf.Sin(Mathf.PI / 4f * (float)(num6 - 2)) * num4;
+                angle = baseAngle + Mathf.Sin(Mathf.PI / 4f * (index - 2)) * amplitude;
             }
             // Tutorial mode switches on when the second platform is spawned, and its step state
             // resets at the same moment.
@@ -2189,32 +2188,32 @@ public class GameController : MonoBehaviour
                 tutorialStepIndex = 0;
             }
         }
-        lastPlatformAngle = num3;
-        int num7 = platformColorRemap[platformColorIndex];
-        // flag4 marks the platform at totalDistance + 1, except when that is index 1. tail marks
-        // every platform after it, but only when totalDistance is above 3.
-        bool flag4 = platformsSpawnedThisLevel == menuController.totalDistance + 1 && platformsSpawnedThisLevel != 1;
+        lastPlatformAngle = angle;
+        int colorIndex = platformColorRemap[platformColorIndex];
+        // isChecker marks the platform at totalDistance + 1, except when that is index 1. tail
+        // marks every platform after it, but only when totalDistance is above 3.
+        bool isChecker = platformsSpawnedThisLevel == menuController.totalDistance + 1 && platformsSpawnedThisLevel != 1;
         bool tail = platformsSpawnedThisLevel > menuController.totalDistance + 1 && menuController.totalDistance > 3;
         // The tutorial level strips every feature flag, so only plain static platforms appear.
         if (appController.leveledChallengeNumber == 0)
         {
-            flag4 = false;
+            isChecker = false;
             tail = false;
-            flag3 = false;
+            hasSpot = false;
             isMoving = false;
-            flag = false;
+            hasShooter = false;
         }
-        component.Setup(zPos, num3, currentPlatformScale, flag, flag2, flag3, isMoving, this, appController, num7, flag4, tail, appController.RED, appController.LEVELING_ENABLED);
-        float num8 = 0.15f;
-        float num9 = 0.05f;
+        platform.Setup(zPos, angle, currentPlatformScale, hasShooter, hasStar, hasSpot, isMoving, this, appController, colorIndex, isChecker, tail, appController.RED, appController.LEVELING_ENABLED);
+        float growAnimOriginScale = 0.15f;
+        float growAnimDeltaScale = 0.05f;
         // A new platform takes the current height step so it matches platforms already grown by
         // spot hits: 0.15 + index·0.05, e.g. 0.35 at step 4.
-        float vScale = num8 + (float)platformHeightIndex * num9;
-        component.SetVerticalScale(vScale);
-        lastSpawnedPlatform = component;
+        float vScale = growAnimOriginScale + platformHeightIndex * growAnimDeltaScale;
+        platform.SetVerticalScale(vScale);
+        lastSpawnedPlatform = platform;
         platformsSpawnedThisLevel++;
-        spawnedPlatforms.Add(component);
-        return component;
+        spawnedPlatforms.Add(platform);
+        return platform;
     }
 
     private void SpawnNextTube()

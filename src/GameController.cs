@@ -1768,15 +1768,15 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            Vector2 b = new Vector2(-Input.mousePosition.x, Input.mousePosition.y);
+            Vector2 touchPosition = new Vector2(-Input.mousePosition.x, Input.mousePosition.y);
             // Both x values are already negated, and dividing by -width turns the movement into a
             // fraction of screen width. Dragging 108 px right on a 1080 px screen gives 0.1.
-            float deltaX = (b.x - oldTouchPosition.x) / (float)(-Screen.width);
+            float deltaX = (touchPosition.x - oldTouchPosition.x) / (float)(-Screen.width);
             if (roundActive)
             {
                 OnDrag(deltaX);
             }
-            oldTouchPosition = b;
+            oldTouchPosition = touchPosition;
             oldTouchNull = false;
         }
     }
@@ -1816,10 +1816,10 @@ public class GameController : MonoBehaviour
         deltaX *= (appController.controlsInverted ? 1f : (-1f));
         // Screen fraction to degrees: with revolutionsToScreenWidths at 1, a 0.1 drag turns 36°.
         // The sign flips unless controls are inverted.
-        float value = deltaX * (revolutionsToScreenWidths * 360f);
-        RotateBy(value);
+        float degrees = deltaX * (revolutionsToScreenWidths * 360f);
+        RotateBy(degrees);
         // The last drag step is kept as velocity so the pole keeps spinning after release.
-        rotationVelocity = value;
+        rotationVelocity = degrees;
     }
 
     private void OnRubber()
@@ -1854,7 +1854,7 @@ public class GameController : MonoBehaviour
         tutorialAllowRotation = true;
     }
 
-    private void RotateBy(float deltaX)
+    private void RotateBy(float degrees)
     {
         // In the tutorial, rotation is blocked until two platforms have been hit and a step has
         // allowed it.
@@ -1871,16 +1871,16 @@ public class GameController : MonoBehaviour
         }
         // Each step is clamped to ±maxRotationSpeedInDegrees so a fast flick cannot skip
         // platforms.
-        if (deltaX > maxRotationSpeedInDegrees)
+        if (degrees > maxRotationSpeedInDegrees)
         {
-            deltaX = maxRotationSpeedInDegrees;
+            degrees = maxRotationSpeedInDegrees;
         }
-        else if (deltaX < 0f - maxRotationSpeedInDegrees)
+        else if (degrees < 0f - maxRotationSpeedInDegrees)
         {
-            deltaX = 0f - maxRotationSpeedInDegrees;
+            degrees = 0f - maxRotationSpeedInDegrees;
         }
     
-        deltaRotation.z = 0f - deltaX;
+        deltaRotation.z = 0f - degrees;
         
         poleRotator.Rotate(deltaRotation);
         if (tutorialActive)
@@ -2218,10 +2218,9 @@ public class GameController : MonoBehaviour
 
     private void SpawnNextTube()
     {
-        float z = 0f;
         // Tubes are laid end to end, each one tubeLength after the previous one. The first starts
         // at z 0.
-        float zPos = (!(lastSpawnedTube == null)) ? (lastSpawnedTube.transform.localPosition.z + tubeLength * 1f) : z;
+        float zPos = (!(lastSpawnedTube == null)) ? (lastSpawnedTube.transform.localPosition.z + tubeLength * 1f) : 0f;
         SpawnTube(zPos);
     }
 
@@ -2229,10 +2228,10 @@ public class GameController : MonoBehaviour
     {
         Vector3 localPosition = Vector3.zero;
         localPosition.z = zPos;
-        GameObject gameObject = tubePrefab.Spawn(poleRotator, Vector3.zero);
-        gameObject.transform.localPosition = localPosition;
-        lastSpawnedTube = gameObject;
-        spawnedTubes.Add(gameObject);
+        GameObject tube = tubePrefab.Spawn(poleRotator, Vector3.zero);
+        tube.transform.localPosition = localPosition;
+        lastSpawnedTube = tube;
+        spawnedTubes.Add(tube);
     }
 
     private void SpawnNextPlatform()
@@ -2345,16 +2344,12 @@ public class GameController : MonoBehaviour
 
     public void SetSliderPos(float perc)
     {
-        float f = platformCount;
         // Slider lerp between consecutive landings. With 4 landed and a totalDistance of 9, it
         // moves from 0.4 to 0.5.
-        float f2 = menuController.totalDistance + 1;
-        float from = f / f2;
-        float f3 = platformCount + 1;
-        float f4 = menuController.totalDistance + 1;
-        float to = f3 / f4;
-        float perc2 = Mathf.Lerp(from, to, perc);
-        menuController.SetSliderPos(perc2, true);
+        float steps = menuController.totalDistance + 1;
+        float from = platformCount / steps;
+        float to = (platformCount + 1) / steps;
+        menuController.SetSliderPos(Mathf.Lerp(from, to, perc), true);
     }
 
     public IEnumerator MovePlatforms(float dur, PlatformController hitPlatform, bool hitLastSpot, float bounceDur)
